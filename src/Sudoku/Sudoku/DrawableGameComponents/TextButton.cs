@@ -1,0 +1,109 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace DrareVik.Sudoku.Shared
+{
+    public class TextButton : DrawableGameComponent
+    {
+        public delegate void InputEvent();
+        public event InputEvent OnAction = delegate { };
+
+        private Vector2 _position;
+        public float VerticalOffsetTransition = 0;
+        public float HorizontalOffsetTransition = 0;
+        private float _width;
+        private readonly Oscillator _osc = new Oscillator(1.6f);
+        private int _fontSize;
+        public readonly string Text;
+        private Texture2D2 _backdrop;
+        private Texture2D2 _backdrop2;
+        private Texture2D2 _backdropActive;
+        private Texture2D2 _backdrop2Active;
+        private MouseTouchHandler mth;
+        private SoundEffect _buttonSound;
+        private bool _active;
+        public float Width => _width;
+
+        public void ToggleOn()
+        {
+            _active = true;
+        }
+
+        public TextButton(Game game, Vector2 centerPos, string text = "1", int width = 40, int fontSize = 20) : base(game)
+        {
+            _position = new Vector2(centerPos.X - width / 2f, centerPos.Y - width / 2f);
+            _width = width;
+            _fontSize = fontSize;
+            Text = text;
+            mth = new MouseTouchHandler();
+            mth.Clicked += () =>
+            {
+                if (_active)
+                {
+                    OnAction();
+                    if (Options.Sound)
+                    {
+                        _buttonSound.Play();
+                    }
+                }
+            };
+        }
+        public void LoadContent(ContentManager content)
+        {
+            _buttonSound = content.Load<SoundEffect>(SoundPaths.GenericButton);
+
+            var c = new ContentManager2(content);
+            _backdrop = c.Load<Texture2D2>("Assets/ui/buttonSquare_blue");
+            _backdropActive = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey");
+            _backdrop2 = c.Load<Texture2D2>("Assets/ui/buttonSquare_blue_pressed");
+            _backdrop2Active = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey_pressed");
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            mth.Update(_position + new Vector2(HorizontalOffsetTransition, VerticalOffsetTransition), _width, _width);
+            _osc.Update(gameTime);
+        }
+
+        public void Draw(SpriteBatch spriteBatch, Color color)
+        {
+            if (ObjectNotInView())
+            {
+                return;
+            }
+
+
+            Vector2 pos = new Vector2(_position.X + HorizontalOffsetTransition, _position.Y + VerticalOffsetTransition);
+            var backdrop = _active ? _backdropActive : _backdrop;
+
+            float height = _width + 4;
+            if (mth.IsMouseDownAndIntersecting)
+            {
+                pos = new Vector2(_position.X + HorizontalOffsetTransition, _position.Y + VerticalOffsetTransition + 4);
+                backdrop = _active ? _backdrop2Active : _backdrop2;
+                height = _width;
+            }
+
+            int PanelSlice = 10;
+
+            PanelDrawer.DrawPanel(spriteBatch, PanelSlice, backdrop, pos, _width, height, color);
+            SpriteFont font = null;
+            var t = new Color(229, 229, 229); //default white - dark grey for active phase
+            var t2 = new Color(131, 135, 150); //default white - dark grey for active phase
+            var t1 = _active ? t2 : t;
+
+            int fw = Text.Length * 8;
+
+            Vector2 textPos = new Vector2(pos.X - fw, pos.Y - font.MeasureString(Text).Y / 2f - 4);
+            spriteBatch.DrawString(font, Text, textPos + Vector2.One * _width / 2, t1);
+        }
+
+        private bool ObjectNotInView()
+        {
+            Vector2 newPos = new Vector2(_position.X + HorizontalOffsetTransition, _position.Y + VerticalOffsetTransition);
+            return newPos.Y >= Resolution.ScreenHeight + Width || newPos.Y <= 0 - Width || newPos.X <= 0 - Width || newPos.X >= Resolution.ScreenWidth + Width;
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace DrareVik.Sudoku.Shared
+{
+    public class SpriteFontWithLetterSpacing
+    {
+        private readonly string _fontFamily;
+        private readonly int _fontSize;
+        private readonly float _letterSpacing;
+        private SpriteFont2 _spriteFont;
+
+        public void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
+        {
+            ContentManager3 content2 = new ContentManager3(content);
+            _spriteFont = content2.Load<SpriteFont2>(_fontFamily + _fontSize.ToString());
+        }
+        public SpriteFontWithLetterSpacing(string fontFamily, int fontSize, int fontWeight =400, float letterSpacing=1)
+        {
+            _fontFamily = fontFamily;
+            _fontSize = fontSize;
+            _letterSpacing = letterSpacing;
+        }
+
+        public Vector2 MeasureString(string str)
+        {
+            if (str.Length > 1)
+                return (_spriteFont.MeasureString(str) * _letterSpacing) - (_spriteFont.MeasureString(str[str.Length - 1].ToString()) * (_letterSpacing - 1));
+
+            return _spriteFont.MeasureString(str);
+        }
+
+        public void DrawString(SpriteBatch spriteBatch, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        {
+            float xOffset = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char currentChar = text[i];
+                if (i > 0)
+                {
+                    char previousChar = text[i-1];
+                    xOffset += MeasureString(string.Format("{0}",previousChar)).X * _letterSpacing;
+                }
+
+                spriteBatch.DrawString(_spriteFont, string.Format("{0}", currentChar), position + new Vector2(xOffset, 0), color, rotation, origin, scale, effects, layerDepth);
+            }
+        }
+    }
+}
