@@ -74,7 +74,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             var contentManager = new ContentManager2(content);
 
-            _backdrop = contentManager.Load<Texture2D>("Assets/sudoku/panel_light");
+            _backdrop = contentManager.Load<Texture2D2>("Assets/sudoku/panel_light");
             _transitionOverlay = content.Load<Texture2D>("Assets/pixel8-grey");
 
             _yesButton.LoadContent(content);

@@ -6,9 +6,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 	using System.Collections.Generic;
 	using DrareVik.Sudoku.Shared.Generator;
 	using Microsoft.Xna.Framework.Input;
-	using DrareVik.Sudoku.Shared.Technology;
 	using DrareVik.Sudoku.Shared.Level;
-	using DrareVik.Sudoku.Shared.Interface.Buttons;
 	using System;
 
 	public class GameplayScreen : GameScreen

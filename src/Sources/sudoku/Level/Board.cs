@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
 using DrareVik.Sudoku.Shared.Generator;
-using DrareVik.Sudoku.Shared.Intialization;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 using Math = System.Math;
 
@@ -146,7 +145,7 @@ namespace DrareVik.Sudoku.Shared.Level
             for (int i = 0; i < 9; i++)
             {
                 var _button = new TileActionButton(
-                    position: _pos + new Vector2((_tilePlusGap) * (i % 3), (_tilePlusGap) * (i / 3)),
+                    centerPos: _pos + new Vector2((_tilePlusGap) * (i % 3), (_tilePlusGap) * (i / 3)),
                     tileValue: i + 1
                 );
 
@@ -167,10 +166,10 @@ namespace DrareVik.Sudoku.Shared.Level
             for (int i = 0; i < 9; i++)
             {
                 var _button = new TileActionButton(
-                    position: _pos + new Vector2((_tilePlusGap) * (i % 3), (_tilePlusGap) * (i / 3)),
+                    centerPos: _pos + new Vector2((_tilePlusGap) * (i % 3), (_tilePlusGap) * (i / 3)),
                     tileValue: i + 1,
-                    scale: 1,
-                    draw: true
+                    iconScale: 1,
+                    drawTile: true
                 );
 
                 _button.OnAction2 += (int TileValue) =>
@@ -427,9 +426,9 @@ namespace DrareVik.Sudoku.Shared.Level
                 for (int j = 0; j < _board.GetLength(1); j++)
                 {
                     _board[i, j] = new TileButton(
-                        position: _boardTilesCenterPos + new Vector2(_tileGap * i + ((i - i % 3) / 3) * _squareGap, _tileGap * j + ((j - j % 3) / 3) * _squareGap),
-                        indexX: i,
-                        indexY: j,
+                        centerPos: _boardTilesCenterPos + new Vector2(_tileGap * i + ((i - i % 3) / 3) * _squareGap, _tileGap * j + ((j - j % 3) / 3) * _squareGap),
+                        x: i,
+                        y: j,
                         tileValue: boardToLoadFrom[i, j]
                     );
 
@@ -536,10 +535,10 @@ namespace DrareVik.Sudoku.Shared.Level
 
             spriteFont = content.Load<SpriteFont>("File");
 
-            font = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, FontStyle.Regular, 0.8f);
+            font = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, 400, 0.8f);
             font.LoadContent(content);
 
-            font2 = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, FontStyle.Regular, 0.8f);
+            font2 = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, 400, 0.8f);
             font2.LoadContent(content);
 
         }

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Color = Microsoft.Xna.Framework.Color;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
-using DrareVik.Sudoku.Shared.Scenes;
 using DrareVik.Sudoku.Shared.Generator;
 
 namespace DrareVik.Sudoku.Shared.ScreenManagement
@@ -18,15 +17,15 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         private readonly MenuIconButton _replaceButton;
         private readonly MenuIconButton _historyButton;
         private readonly MenuIconButton _homeButton;
-        private MoonWalk.Common.Texture2D _backdrop;
-        private MoonWalk.Common.Texture2D _backdrop2;
+        private Texture2D2 _backdrop;
+        private Texture2D2 _backdrop2;
         private Texture2D _transitionOverlay;
-        private MoonWalk.Common.Texture2D _scoreSeparator;
-        private MoonWalk.Common.Texture2D _bannerTexture;
-        private MoonWalk.Common.Texture2D _starBigTexture;
-        private MoonWalk.Common.Texture2D _starSmallTexture;
-        private MoonWalk.Common.Texture2D _flagTexture;
-        private MoonWalk.Common.Texture2D _medalGold;
+        private Texture2D2 _scoreSeparator;
+        private Texture2D2 _bannerTexture;
+        private Texture2D2 _starBigTexture;
+        private Texture2D2 _starSmallTexture;
+        private Texture2D2 _flagTexture;
+        private Texture2D2 _medalGold;
         private SoundEffect _medalSound;
         private SoundEffect _scoreSound;
 
@@ -145,21 +144,21 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
         public void LoadContent(ContentManager content)
         {
-            MoonWalk.Common.ContentManager cm = new MoonWalk.Common.ContentManager(content);
-            _backdrop = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/panel_light");
-            _backdrop2 = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/panel_inner");
+            ContentManager2 cm = new ContentManager2(content);
+            _backdrop = cm.Load<Texture2D2>("Assets/sudoku/panel_light");
+            _backdrop2 = cm.Load<Texture2D2>("Assets/sudoku/panel_inner");
             _transitionOverlay = content.Load<Texture2D>("Assets/pixel8-grey");
 
-            _scoreSeparator = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/score_separator");
-            _flagTexture = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/flag");
-            _starBigTexture = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/star_big");
-            _starSmallTexture = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/star_small");
-            _bannerTexture = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/banner");
+            _scoreSeparator = cm.Load<Texture2D2>("Assets/sudoku/score_separator");
+            _flagTexture = cm.Load<Texture2D2>("Assets/sudoku/flag");
+            _starBigTexture = cm.Load<Texture2D2>("Assets/sudoku/star_big");
+            _starSmallTexture = cm.Load<Texture2D2>("Assets/sudoku/star_small");
+            _bannerTexture = cm.Load<Texture2D2>("Assets/sudoku/banner");
 
             _medalSound = content.Load<SoundEffect>(SoundPaths.ScoreMedalAppear);
             _scoreSound = content.Load<SoundEffect>(SoundPaths.ScoreAppear);
 
-            _medalGold = cm.Load<MoonWalk.Common.Texture2D>("Assets/sudoku/medal_gold");
+            _medalGold = cm.Load<Texture2D2>("Assets/sudoku/medal_gold");
             spriteFont = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 32, 400, 0.85f);
             spriteFont.LoadContent(content);
 

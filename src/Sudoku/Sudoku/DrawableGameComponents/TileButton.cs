@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using DrareVik.Sudoku.Shared.Scenes;
 
 namespace DrareVik.Sudoku.Shared
 {

@@ -30,7 +30,7 @@ namespace DrareVik.Sudoku.Shared
             return _spriteFont.MeasureString(str);
         }
 
-        public void DrawString(SpriteBatch spriteBatch, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        public void DrawString(SpriteBatch spriteBatch, string text, Vector2 position, Color color, float rotation = 0, Vector2 origin = default, float scale = 1, SpriteEffects effects = SpriteEffects.None, float depth = 0)
         {
             float xOffset = 0;
             for (int i = 0; i < text.Length; i++)
@@ -42,7 +42,7 @@ namespace DrareVik.Sudoku.Shared
                     xOffset += MeasureString(string.Format("{0}",previousChar)).X * _letterSpacing;
                 }
 
-                spriteBatch.DrawString(_spriteFont, string.Format("{0}", currentChar), position + new Vector2(xOffset, 0), color, rotation, origin, scale, effects, layerDepth);
+                spriteBatch.DrawString(_spriteFont, string.Format("{0}", currentChar), position + new Vector2(xOffset, 0), color, rotation, origin, scale, effects, depth);
             }
         }
     }
