@@ -1,0 +1,9 @@
+namespace DrareVik.Sudoku.Shared.Generator
+{
+    public enum GameDifficulty
+    {
+        Easy = 0,
+        Medium = 1,
+        Hard = 2
+    }
+}
