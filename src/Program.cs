@@ -1,0 +1,2 @@
+using var game = new DrareVik.Sudoku.Shared.Game2();
+game.Run();
