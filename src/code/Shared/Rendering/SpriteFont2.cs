@@ -18,19 +18,7 @@ namespace DrareVik.Sudoku.Shared
             _assetName = assetName;
         }
 
-        public SpriteFont Font
-        {
-            get
-            {
-                string densityAssetName = Options.FontScale2 + "x/" + _assetName;
-                if (!Options.spriteFontCache.TryGetValue(densityAssetName, out SpriteFont font))
-                {
-                    font = _content.Load<SpriteFont>(densityAssetName);
-                    Options.spriteFontCache[densityAssetName] = font;
-                }
-                return font;
-            }
-        }
+        public SpriteFont Font => DensityContent.Load(_content, Options.spriteFontCache, Options.FontScale2, _assetName);
 
         public Vector2 MeasureString(string text)
         {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -18,19 +19,7 @@ namespace DrareVik.Sudoku.Shared
             _assetName = assetName;
         }
 
-        public Texture2D Texture
-        {
-            get
-            {
-                string densityAssetName = Options.TextureScale2 + "x/" + _assetName;
-                if (!Options.textureCache.TryGetValue(densityAssetName, out Texture2D texture))
-                {
-                    texture = _content.Load<Texture2D>(densityAssetName);
-                    Options.textureCache[densityAssetName] = texture;
-                }
-                return texture;
-            }
-        }
+        public Texture2D Texture => DensityContent.Load(_content, Options.textureCache, Options.TextureScale2, _assetName);
 
         public int Width => Texture.Width / Options.TextureScale2;
 
@@ -39,6 +28,23 @@ namespace DrareVik.Sudoku.Shared
         public void Draw(SpriteBatch spriteBatch, Vector2 position, Color color, float rotation, Vector2 origin)
         {
             spriteBatch.Draw(this, position, null, color, rotation, origin, 1f, SpriteEffects.None, 0);
+        }
+    }
+
+    public static class DensityContent
+    {
+        /// <summary>
+        /// loads an asset at one density from the content folder of that density ("2x/..."), once
+        /// </summary>
+        public static T Load<T>(ContentManager content, Dictionary<string, T> cache, int density, string assetName)
+        {
+            string densityAssetName = density + "x/" + assetName;
+            if (!cache.TryGetValue(densityAssetName, out T asset))
+            {
+                asset = content.Load<T>(densityAssetName);
+                cache[densityAssetName] = asset;
+            }
+            return asset;
         }
     }
 
