@@ -162,6 +162,13 @@ namespace DrareVik.Sudoku.Tests
                 Assert.Equal(3, empty.Count(c => Tile(c.Item1, c.Item2) != 0));
                 Assert.All(empty.Where(c => Tile(c.Item1, c.Item2) != 0), c => Assert.Equal(_puzzle.Solution[c.Item1, c.Item2], Tile(c.Item1, c.Item2)));
                 Assert.InRange(saved.Time, 15, 17);
+
+                // a hint places its number even while that number is chosen for pencil marks
+                StartGame(GameDifficulty.Easy, 0, (4, 4));
+                _board.SelectDrawTile(_puzzle.Solution[4, 4]);
+                _board.Hint();
+                Step(40);
+                Assert.Equal(_puzzle.Solution[4, 4], Tile(4, 4));
             });
         }
 

@@ -305,7 +305,7 @@ namespace DrareVik.Sudoku.Shared.Level
                     {
                         if (r == 0)
                         {
-                            if (selectedNumber != _sudokuPuzzle.Solution[i, j])
+                            if (selectedNumber != _sudokuPuzzle.Solution[i, j] || DrawingMode)
                             {
                                 SelectPlaceTile(_sudokuPuzzle.Solution[i, j]);
                             }
