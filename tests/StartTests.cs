@@ -23,6 +23,10 @@ namespace DrareVik.Sudoku.Tests
                 Assert.False(_fixture.Screen<GameplayScreen>().Visible);
                 Assert.False(Options.Sound);
                 Assert.True(Options.Rainbow);
+
+                // the window's size from its width keeps the virtual aspect ratio
+                Resolution.SetResolutionBasedOnWidth(Resolution.Width, false);
+                Assert.Equal(800, Resolution.Height);
             });
         }
 

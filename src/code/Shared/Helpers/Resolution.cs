@@ -59,7 +59,7 @@ namespace DrareVik.Sudoku.Shared
 
         public static void SetResolutionBasedOnWidth(int width, bool fullScreen)
         {
-            SetResolution(width, (int)(width * VirtualAspectRatio), fullScreen);
+            SetResolution(width, (int)(width / VirtualAspectRatio), fullScreen);
         }
 
         public static void SetResolution(int width, int height, bool fullScreen)
