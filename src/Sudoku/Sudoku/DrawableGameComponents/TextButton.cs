@@ -23,6 +23,7 @@ namespace DrareVik.Sudoku.Shared
         private Texture2D2 _backdrop2Active;
         private MouseTouchHandler mth;
         private SoundEffect _buttonSound;
+        private SpriteFont2 _font;
         private bool _active;
         public float Width => _width;
 
@@ -59,6 +60,7 @@ namespace DrareVik.Sudoku.Shared
             _backdropActive = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey");
             _backdrop2 = c.Load<Texture2D2>("Assets/ui/buttonSquare_blue_pressed");
             _backdrop2Active = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey_pressed");
+            _font = new ContentManager3(content).Load<SpriteFont2>("Kenney Future Narrow" + _fontSize);
         }
 
         public override void Update(GameTime gameTime)
@@ -89,7 +91,7 @@ namespace DrareVik.Sudoku.Shared
             int PanelSlice = 10;
 
             PanelDrawer.DrawPanel(spriteBatch, PanelSlice, backdrop, pos, _width, height, color);
-            SpriteFont font = null;
+            SpriteFont2 font = _font;
             var t = new Color(229, 229, 229); //default white - dark grey for active phase
             var t2 = new Color(131, 135, 150); //default white - dark grey for active phase
             var t1 = _active ? t2 : t;
