@@ -103,7 +103,7 @@ namespace DrareVik.Sudoku.Shared
             };
 
             _gameSaver = new GameSaver();
-            GameSaveFileInstance.GameSave = _gameSaver.LoadGame2();
+            GameSaveFileInstance.GameSave = _gameSaver.LoadGame();
             Options.IsFullScreen = GameSaveFileInstance.GameSave.FullScreen;
             Options.Sound = GameSaveFileInstance.GameSave.Sound;
             Options.Rainbow = GameSaveFileInstance.GameSave.Rainbow;
@@ -327,18 +327,18 @@ namespace DrareVik.Sudoku.Shared
 
             if (Resolution.Height <= 800)
             {
-                Options.TextureScale2 = 1;
-                Options.FontScale2 = 1;
+                Options.TextureScale = 1;
+                Options.FontScale = 1;
             }
             else if (Resolution.Height >= 1000)
             {
-                Options.TextureScale2 = 3;
-                Options.FontScale2 = 3;
+                Options.TextureScale = 3;
+                Options.FontScale = 3;
             }
             else
             {
-                Options.TextureScale2 = 2;
-                Options.FontScale2 = 2;
+                Options.TextureScale = 2;
+                Options.FontScale = 2;
             }
 
             Resolution.RecreateScaleMatrix();
@@ -349,7 +349,7 @@ namespace DrareVik.Sudoku.Shared
             int i = 0;
             foreach (int t in Options.TextureScales)
             {
-                if (Options.TextureScale2 == t) break;
+                if (Options.TextureScale == t) break;
                 i++;
             }
 
@@ -360,7 +360,7 @@ namespace DrareVik.Sudoku.Shared
                 i = 0;
             }
 
-            Options.TextureScale2 = Options.TextureScales[i];
+            Options.TextureScale = Options.TextureScales[i];
         }
 
         private void ToggleFontScale()
@@ -368,7 +368,7 @@ namespace DrareVik.Sudoku.Shared
             int i = 0;
             foreach (int t in Options.FontScales)
             {
-                if (Options.FontScale2 == t) break;
+                if (Options.FontScale == t) break;
                 i++;
             }
 
@@ -379,7 +379,7 @@ namespace DrareVik.Sudoku.Shared
                 i = 0;
             }
 
-            Options.FontScale2 = Options.FontScales[i];
+            Options.FontScale = Options.FontScales[i];
         }
 
         private void TutePopup_OnDoneClick()
@@ -625,18 +625,18 @@ namespace DrareVik.Sudoku.Shared
 
             if (Resolution.Height <= 800)
             {
-                Options.TextureScale2 = 1;
-                Options.FontScale2 = 1;
+                Options.TextureScale = 1;
+                Options.FontScale = 1;
             }
             else if (Resolution.Height >= 1000)
             {
-                Options.TextureScale2 = 3;
-                Options.FontScale2 = 3;
+                Options.TextureScale = 3;
+                Options.FontScale = 3;
             }
             else
             {
-                Options.TextureScale2 = 2;
-                Options.FontScale2 = 2;
+                Options.TextureScale = 2;
+                Options.FontScale = 2;
             }
 
             Resolution.RecreateScaleMatrix();

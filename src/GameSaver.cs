@@ -63,7 +63,7 @@ namespace DrareVik.Sudoku.Shared
 
         }
 
-        private string LoadGame()
+        private string LoadJson()
         {
             string content = "";
 
@@ -180,9 +180,9 @@ namespace DrareVik.Sudoku.Shared
             return arrSingle;
         }
 
-        public GameSaveFile LoadGame2()
+        public GameSaveFile LoadGame()
         {
-            var rawJson = LoadGame();
+            var rawJson = LoadJson();
             if (rawJson == null)
             {
                 return NewGameFile();

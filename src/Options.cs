@@ -20,11 +20,11 @@ namespace DrareVik.Sudoku.Shared
             }
         }
 
-        public static int TextureScale2 { get; set; } = 2;
+        public static int TextureScale { get; set; } = 2;
 
         public static List<int> TextureScales = new List<int>() { 1, 2, 3, 4 };
 
-        public static int FontScale2 { get; set; } = 2;
+        public static int FontScale { get; set; } = 2;
 
 
         public static List<int> FontScales = new List<int>() { 1, 2, 3 };

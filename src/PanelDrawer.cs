@@ -94,7 +94,7 @@ namespace DrareVik.Sudoku.Shared
 
         public static void DrawPanel(SpriteBatch spriteBatch, int sq, Texture2D2 backdrop, Vector2 position, float width, float height, Color color)
         {
-            int unscaledSq = sq * Options.TextureScale2;
+            int unscaledSq = sq * Options.TextureScale;
 
             // top left
             spriteBatch.Draw(

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace DrareVik.Sudoku.Shared
 {
     /// <summary>
-    /// a font built at size × density for every density of Options.FontScales, answering for the current Options.FontScale2
+    /// a font built at size × density for every density of Options.FontScales, answering for the current Options.FontScale
     /// </summary>
     public class SpriteFont2
     {
@@ -18,11 +18,11 @@ namespace DrareVik.Sudoku.Shared
             _assetName = assetName;
         }
 
-        public SpriteFont Font => DensityContent.Load(_content, Options.spriteFontCache, Options.FontScale2, _assetName);
+        public SpriteFont Font => DensityContent.Load(_content, Options.spriteFontCache, Options.FontScale, _assetName);
 
         public Vector2 MeasureString(string text)
         {
-            return Font.MeasureString(text) / Options.FontScale2;
+            return Font.MeasureString(text) / Options.FontScale;
         }
     }
 

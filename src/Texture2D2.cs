@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace DrareVik.Sudoku.Shared
 {
     /// <summary>
-    /// an image shipped at every density of Options.TextureScales, answering for the current Options.TextureScale2
+    /// an image shipped at every density of Options.TextureScales, answering for the current Options.TextureScale
     /// </summary>
     public class Texture2D2
     {
@@ -19,11 +19,11 @@ namespace DrareVik.Sudoku.Shared
             _assetName = assetName;
         }
 
-        public Texture2D Texture => DensityContent.Load(_content, Options.textureCache, Options.TextureScale2, _assetName);
+        public Texture2D Texture => DensityContent.Load(_content, Options.textureCache, Options.TextureScale, _assetName);
 
-        public int Width => Texture.Width / Options.TextureScale2;
+        public int Width => Texture.Width / Options.TextureScale;
 
-        public int Height => Texture.Height / Options.TextureScale2;
+        public int Height => Texture.Height / Options.TextureScale;
 
         public void Draw(SpriteBatch spriteBatch, Vector2 position, Color color, float rotation, Vector2 origin)
         {
@@ -69,17 +69,17 @@ namespace DrareVik.Sudoku.Shared
     {
         public static void Draw(this SpriteBatch spriteBatch, Texture2D2 texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float depth)
         {
-            spriteBatch.Draw(texture.Texture, position, sourceRectangle, color, rotation, origin, scale / Options.TextureScale2, effects, depth);
+            spriteBatch.Draw(texture.Texture, position, sourceRectangle, color, rotation, origin, scale / Options.TextureScale, effects, depth);
         }
 
         public static void Draw(this SpriteBatch spriteBatch, Texture2D2 texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float depth)
         {
-            spriteBatch.Draw(texture.Texture, position, sourceRectangle, color, rotation, origin, scale / Options.TextureScale2, effects, depth);
+            spriteBatch.Draw(texture.Texture, position, sourceRectangle, color, rotation, origin, scale / Options.TextureScale, effects, depth);
         }
 
         public static void DrawString(this SpriteBatch spriteBatch, SpriteFont2 spriteFont, string text, Vector2 position, Color color, float rotation = 0, Vector2 origin = default, float scale = 1, SpriteEffects effects = SpriteEffects.None, float depth = 0)
         {
-            spriteBatch.DrawString(spriteFont.Font, text, position, color, rotation, origin, scale / Options.FontScale2, effects, depth);
+            spriteBatch.DrawString(spriteFont.Font, text, position, color, rotation, origin, scale / Options.FontScale, effects, depth);
         }
     }
 }

@@ -125,7 +125,7 @@ namespace DrareVik.Sudoku.Tests
                     _board.TilePressed(0, x, y);
                 }
 
-                var loaded = new GameSaver().LoadGame2().SudokuPuzzle;
+                var loaded = new GameSaver().LoadGame().SudokuPuzzle;
                 Assert.Equal(mark, loaded.CurrentDrawBoard[0, 4]);
                 Assert.Equal(mark, loaded.CurrentDrawBoard[4, 0]);
                 Assert.Equal(mark, loaded.CurrentDrawBoard[5, 3]);
@@ -134,7 +134,7 @@ namespace DrareVik.Sudoku.Tests
 
                 Place(number, 4, 4);
 
-                loaded = new GameSaver().LoadGame2().SudokuPuzzle;
+                loaded = new GameSaver().LoadGame().SudokuPuzzle;
                 Assert.Equal("", loaded.CurrentDrawBoard[0, 4]);
                 Assert.Equal("", loaded.CurrentDrawBoard[4, 0]);
                 Assert.Equal("", loaded.CurrentDrawBoard[5, 3]);
@@ -198,7 +198,7 @@ namespace DrareVik.Sudoku.Tests
 
                 Assert.Equal((int)GameDifficulty.Medium, reported);
                 Assert.True(_fixture.Screen<LevelCompletePopUpScreen>().Visible);
-                var saved = new GameSaver().LoadGame2();
+                var saved = new GameSaver().LoadGame();
                 Assert.Equal(replaced ? 3 * 90 * 32 : bestScore, saved.MediumBestScore);
                 Assert.Equal(replaced ? 100 : bestTime, saved.MediumBestTime);
                 Assert.Equal(new[] { _puzzle.Solution[4, 4] + "44P" }, saved.SudokuPuzzle.History);

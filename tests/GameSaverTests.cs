@@ -33,7 +33,7 @@ namespace DrareVik.Sudoku.Tests
             var saver = new GameSaver { fileName = "round-trip" };
 
             saver.SaveGame(save);
-            GameSaveFile loaded = saver.LoadGame2();
+            GameSaveFile loaded = saver.LoadGame();
 
             Assert.Equal(GlowColour.Violet, loaded.GlowColour);
             Assert.Equal((false, true, true), (loaded.Sound, loaded.Rainbow, loaded.FullScreen));
@@ -56,7 +56,7 @@ namespace DrareVik.Sudoku.Tests
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "DrareVik", "Sudoku", "unreadable");
             File.WriteAllText(path, "{ not json");
 
-            GameSaveFile loaded = saver.LoadGame2();
+            GameSaveFile loaded = saver.LoadGame();
 
             Assert.Null(loaded.SudokuPuzzle);
             Assert.Equal(0, loaded.EasyBestScore);

@@ -35,17 +35,17 @@ namespace DrareVik.Sudoku.Tests
         {
             _fixture.Run(() =>
             {
-                int textureScale = Options.TextureScale2, fontScale = Options.FontScale2;
+                int textureScale = Options.TextureScale, fontScale = Options.FontScale;
                 var tile = new ContentManager2(_fixture.Game.Content).Load<Texture2D2>("Assets/sudoku/tile");
                 var font = new ContentManager3(_fixture.Game.Content).Load<SpriteFont2>("Kenney Future Narrow27");
-                Options.FontScale2 = 1;
+                Options.FontScale = 1;
                 float height = font.MeasureString("sudoku").Y;
                 try
                 {
                     foreach (int density in Options.TextureScales)
                     {
-                        Options.TextureScale2 = density;
-                        Options.FontScale2 = density;
+                        Options.TextureScale = density;
+                        Options.FontScale = density;
                         Assert.Equal(47 * density, tile.Texture.Width);
                         Assert.Equal(47, tile.Width);
                         Assert.Equal(49, tile.Height);
@@ -54,8 +54,8 @@ namespace DrareVik.Sudoku.Tests
                 }
                 finally
                 {
-                    Options.TextureScale2 = textureScale;
-                    Options.FontScale2 = fontScale;
+                    Options.TextureScale = textureScale;
+                    Options.FontScale = fontScale;
                 }
             });
         }

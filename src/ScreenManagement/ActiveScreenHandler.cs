@@ -92,11 +92,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
             TransitionTo(gameScreen, true);
         }
 
-        public void TransitionFromPopup(Boolean callShow2Instead = false) {
+        public void TransitionFromPopup(Boolean showAfterPopup = false) {
             ActiveScreen.Hide();
             ActiveScreen = PrevActiveScreen;
-            if (callShow2Instead)
-                ActiveScreen.Show2();
+            if (showAfterPopup)
+                ActiveScreen.ShowAfterPopup();
             else
                 ActiveScreen.Show();
         }

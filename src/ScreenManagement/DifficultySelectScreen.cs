@@ -192,7 +192,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 			ResetTransition();
 			base.Show();
 		}
-		public override void Show2()
+		public override void ShowAfterPopup()
 		{
 			UpdatePos();
 

@@ -63,7 +63,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 			}
 		}
 
-		public virtual void Show2()
+		public virtual void ShowAfterPopup()
 		{
 
 		}
