@@ -24,9 +24,9 @@ namespace DrareVik.Sudoku.Shared
         private readonly string _iconName;
 
         private Texture2D2 _backdrop;
-        private Texture2D2 _backdrop2;
+        private Texture2D2 _backdropPressed;
         private Texture2D2 _icon;
-        private MouseTouchHandler mth;
+        private MouseTouchHandler _mouseTouchHandler;
         private SoundEffect _buttonSound;
 
         public delegate void InputEvent();
@@ -40,8 +40,8 @@ namespace DrareVik.Sudoku.Shared
             this.backdropStrPressed = backdropStrPressed;
             _soundPath = soundPath;
             _iconName = iconName;
-            mth = new MouseTouchHandler();
-            mth.Clicked += () =>
+            _mouseTouchHandler = new MouseTouchHandler();
+            _mouseTouchHandler.Clicked += () =>
             {
                 if (!this.Visible)
                 {
@@ -57,7 +57,7 @@ namespace DrareVik.Sudoku.Shared
             _buttonSound = content.Load<SoundEffect>(_soundPath);
             var loader = new ContentManager2(content);
             _backdrop = loader.Load<Texture2D2>("Assets/sudoku/" + backdropStr);
-            _backdrop2 = loader.Load<Texture2D2>("Assets/sudoku/" + backdropStrPressed);
+            _backdropPressed = loader.Load<Texture2D2>("Assets/sudoku/" + backdropStrPressed);
             _icon = loader.Load<Texture2D2>("Assets/icons/" + _iconName);
         }
 
@@ -68,7 +68,7 @@ namespace DrareVik.Sudoku.Shared
 
         public override void Update(GameTime gameTime)
         {
-            mth.Update(_position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
+            _mouseTouchHandler.Update(_position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
             _osc.Update(gameTime);
         }
 
@@ -80,24 +80,24 @@ namespace DrareVik.Sudoku.Shared
             }
         }
 
-        float i = 0f;
+        float _rotation = 0f;
 
         public void Draw(SpriteBatch spriteBatch, Color color, Texture2D2 customIcon = null)
         {
             var pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition);
 
             var btn = _backdrop;
-            if (mth.IsMouseDownAndIntersecting)
+            if (_mouseTouchHandler.IsMouseDownAndIntersecting)
             {
-                pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdrop2.Height));
-                btn = _backdrop2;
+                pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdropPressed.Height));
+                btn = _backdropPressed;
             }
             if (customIcon != null)
             {
                 _icon = customIcon;
             }
 
-            spriteBatch.Draw(btn, pos, null, color, i,
+            spriteBatch.Draw(btn, pos, null, color, _rotation,
                 new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f),
                 1f, SpriteEffects.None, 0);
 

@@ -23,8 +23,8 @@ namespace DrareVik.Sudoku.Shared
         private SpriteFont2 font;
 
         private Texture2D2 _backdrop;
-        private Texture2D2 _backdrop2;
-        private MouseTouchHandler mth;
+        private Texture2D2 _backdropPressed;
+        private MouseTouchHandler _mouseTouchHandler;
         private SoundEffect _buttonSound;
 
         public delegate void InputEvent();
@@ -32,7 +32,7 @@ namespace DrareVik.Sudoku.Shared
 
         public override void Update(GameTime gameTime)
         {
-            mth.Update(_position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
+            _mouseTouchHandler.Update(_position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
             _osc.Update(gameTime);
         }
 
@@ -42,8 +42,8 @@ namespace DrareVik.Sudoku.Shared
             _iconScale = iconScale;
             _soundPath = soundPath;
             _text = text;
-            mth = new MouseTouchHandler();
-            mth.Clicked += () =>
+            _mouseTouchHandler = new MouseTouchHandler();
+            _mouseTouchHandler.Clicked += () =>
             {
                 if (!this.Visible)
                 {
@@ -64,7 +64,7 @@ namespace DrareVik.Sudoku.Shared
 
             var loader = new ContentManager2(content);
             _backdrop = loader.Load<Texture2D2>("Assets/sudoku/medium_panel");
-            _backdrop2 = loader.Load<Texture2D2>("Assets/sudoku/medium_panel_pressed");
+            _backdropPressed = loader.Load<Texture2D2>("Assets/sudoku/medium_panel_pressed");
 
             var loader1 = new ContentManager3(content);
             font = loader1.Load<SpriteFont2>("Kenney Future Narrow" + (27).ToString());
@@ -83,20 +83,20 @@ namespace DrareVik.Sudoku.Shared
             }
         }
 
-        float i = 0f;
+        float _rotation = 0f;
         public void Draw(SpriteBatch spriteBatch, Color color)
         {
             var pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition);
 
             var btn = _backdrop;
-            if (mth.IsMouseDownAndIntersecting)
+            if (_mouseTouchHandler.IsMouseDownAndIntersecting)
             {
-                pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdrop2.Height));
-                btn = _backdrop2;
+                pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdropPressed.Height));
+                btn = _backdropPressed;
             }
 
 
-            spriteBatch.Draw(btn, pos, null, color, i,
+            spriteBatch.Draw(btn, pos, null, color, _rotation,
                 new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f),
                 1f, SpriteEffects.None, 0);
 

@@ -18,10 +18,10 @@ namespace DrareVik.Sudoku.Shared
         private int _fontSize;
         public readonly string Text;
         private Texture2D2 _backdrop;
-        private Texture2D2 _backdrop2;
+        private Texture2D2 _backdropPressed;
         private Texture2D2 _backdropActive;
-        private Texture2D2 _backdrop2Active;
-        private MouseTouchHandler mth;
+        private Texture2D2 _backdropPressedActive;
+        private MouseTouchHandler _mouseTouchHandler;
         private SoundEffect _buttonSound;
         private SpriteFont2 _font;
         private bool _active;
@@ -38,8 +38,8 @@ namespace DrareVik.Sudoku.Shared
             _width = width;
             _fontSize = fontSize;
             Text = text;
-            mth = new MouseTouchHandler();
-            mth.Clicked += () =>
+            _mouseTouchHandler = new MouseTouchHandler();
+            _mouseTouchHandler.Clicked += () =>
             {
                 if (_active)
                 {
@@ -58,14 +58,14 @@ namespace DrareVik.Sudoku.Shared
             var c = new ContentManager2(content);
             _backdrop = c.Load<Texture2D2>("Assets/ui/buttonSquare_blue");
             _backdropActive = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey");
-            _backdrop2 = c.Load<Texture2D2>("Assets/ui/buttonSquare_blue_pressed");
-            _backdrop2Active = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey_pressed");
+            _backdropPressed = c.Load<Texture2D2>("Assets/ui/buttonSquare_blue_pressed");
+            _backdropPressedActive = c.Load<Texture2D2>("Assets/ui/buttonSquare_grey_pressed");
             _font = new ContentManager3(content).Load<SpriteFont2>("Kenney Future Narrow" + _fontSize);
         }
 
         public override void Update(GameTime gameTime)
         {
-            mth.Update(_position + new Vector2(HorizontalOffsetTransition, VerticalOffsetTransition), _width, _width);
+            _mouseTouchHandler.Update(_position + new Vector2(HorizontalOffsetTransition, VerticalOffsetTransition), _width, _width);
             _osc.Update(gameTime);
         }
 
@@ -81,25 +81,24 @@ namespace DrareVik.Sudoku.Shared
             var backdrop = _active ? _backdropActive : _backdrop;
 
             float height = _width + 4;
-            if (mth.IsMouseDownAndIntersecting)
+            if (_mouseTouchHandler.IsMouseDownAndIntersecting)
             {
                 pos = new Vector2(_position.X + HorizontalOffsetTransition, _position.Y + VerticalOffsetTransition + 4);
-                backdrop = _active ? _backdrop2Active : _backdrop2;
+                backdrop = _active ? _backdropPressedActive : _backdropPressed;
                 height = _width;
             }
 
             int PanelSlice = 10;
 
             PanelDrawer.DrawPanel(spriteBatch, PanelSlice, backdrop, pos, _width, height, color);
-            SpriteFont2 font = _font;
-            var t = new Color(229, 229, 229); //default white - dark grey for active phase
-            var t2 = new Color(131, 135, 150); //default white - dark grey for active phase
-            var t1 = _active ? t2 : t;
+            var defaultColor = new Color(229, 229, 229); //default white - dark grey for active phase
+            var activeColor = new Color(131, 135, 150); //default white - dark grey for active phase
+            var textColor = _active ? activeColor : defaultColor;
 
-            int fw = Text.Length * 8;
+            int textHalfWidth = Text.Length * 8;
 
-            Vector2 textPos = new Vector2(pos.X - fw, pos.Y - font.MeasureString(Text).Y / 2f - 4);
-            spriteBatch.DrawString(font, Text, textPos + Vector2.One * _width / 2, t1);
+            Vector2 textPos = new Vector2(pos.X - textHalfWidth, pos.Y - _font.MeasureString(Text).Y / 2f - 4);
+            spriteBatch.DrawString(_font, Text, textPos + Vector2.One * _width / 2, textColor);
         }
 
         private bool ObjectNotInView()

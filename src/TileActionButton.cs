@@ -10,7 +10,7 @@ namespace DrareVik.Sudoku.Shared
         public delegate void InputEvent();
         public delegate void InputEventWithInt(int tileNumber);
         public event InputEvent OnAction = delegate { };
-        public event InputEventWithInt OnAction2 = delegate { };
+        public event InputEventWithInt OnActionWithTileValue = delegate { };
 
         private Vector2 _position;
         public int TileValue { get; private set; }
@@ -19,11 +19,11 @@ namespace DrareVik.Sudoku.Shared
         private readonly float _iconScale;
         private readonly bool _drawTile;
         private Texture2D2 _backdrop;
-        private Texture2D2 _backdrop2;
-        private MouseTouchHandler mth;
+        private Texture2D2 _backdropPressed;
+        private MouseTouchHandler _mouseTouchHandler;
         private SoundEffect _buttonSound;
         private SpriteFont2 font;
-        private float i;
+        private float _rotation;
 
         public TileActionButton(Vector2 centerPos, int tileValue = 0, float iconScale = 1f, bool drawTile = false)
         {
@@ -31,10 +31,10 @@ namespace DrareVik.Sudoku.Shared
             _iconScale = iconScale;
             _drawTile = drawTile;
             TileValue = tileValue;
-            mth = new MouseTouchHandler();
-            mth.Clicked += () =>
+            _mouseTouchHandler = new MouseTouchHandler();
+            _mouseTouchHandler.Clicked += () =>
             {
-                OnAction2(TileValue);
+                OnActionWithTileValue(TileValue);
                 PlaySound();
             };
         }
@@ -44,7 +44,7 @@ namespace DrareVik.Sudoku.Shared
 
             var c = new ContentManager2(content);
             _backdrop = c.Load<Texture2D2>("Assets/sudoku/panel_tile_semi_pressed");
-            _backdrop2 = c.Load<Texture2D2>("Assets/sudoku/panel_tile_pressed");
+            _backdropPressed = c.Load<Texture2D2>("Assets/sudoku/panel_tile_pressed");
             if (_drawTile)
             {
                 _backdrop = c.Load<Texture2D2>("Assets/sudoku/panel_tile_empty");
@@ -59,7 +59,7 @@ namespace DrareVik.Sudoku.Shared
         }
         public void Update(GameTime gameTime)
         {
-            mth.Update(_position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
+            _mouseTouchHandler.Update(_position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
             _osc.Update(gameTime);
         }
         public void PlaySound()
@@ -75,13 +75,13 @@ namespace DrareVik.Sudoku.Shared
             Vector2 pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition);
             var backdrop = _backdrop;
 
-            if (mth.IsMouseDownAndIntersecting && !_drawTile)
+            if (_mouseTouchHandler.IsMouseDownAndIntersecting && !_drawTile)
             {
-                pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdrop2.Height));
-                backdrop = _backdrop2;
+                pos = new Vector2(_position.X, _position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdropPressed.Height));
+                backdrop = _backdropPressed;
             }
 
-            spriteBatch.Draw(backdrop, pos, null, color, i, new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f), 1, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, pos, null, color, _rotation, new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f), 1, SpriteEffects.None, 0f);
 
             Vector2 shadow = new Vector2(5, -3);
 

@@ -28,7 +28,7 @@ namespace DrareVik.Sudoku.Shared
         private Texture2D2 _backdropPressed;
         private List<Texture2D2> _backdropGlows;
         private List<Texture2D2> _backdropBlankGlows;
-        private MouseTouchHandler mth;
+        private MouseTouchHandler _mouseTouchHandler;
         private SoundEffect _buttonSound;
         private bool _active;
         private float _glowPercent;
@@ -51,7 +51,7 @@ namespace DrareVik.Sudoku.Shared
         private int _colorIndexOrig;
         private SpriteFont2 font;
         private SpriteFont2 font2;
-        private float i;
+        private float _rotation;
 
         public TileButton(Vector2 centerPos, int x, int y, int tileValue = 0, float iconScale = 1f)
         {
@@ -60,8 +60,8 @@ namespace DrareVik.Sudoku.Shared
             _y = y;
             _iconScale = iconScale;
             TileValue = tileValue;
-            mth = new MouseTouchHandler();
-            mth.Clicked += () =>
+            _mouseTouchHandler = new MouseTouchHandler();
+            _mouseTouchHandler.Clicked += () =>
             {
                 OnActionWithParams(TileValue, _x, _y);
                 PlaySound();
@@ -214,15 +214,15 @@ namespace DrareVik.Sudoku.Shared
 
         public void Update(GameTime gameTime)
         {
-            float x = (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
+            float timeDelta = (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
 
             if (_scale > 1)
             {
-                _scale -= x * .005f;
+                _scale -= timeDelta * .005f;
             }
             if (_scaleCd > 0)
             {
-                _scaleCd -= x;
+                _scaleCd -= timeDelta;
                 if (_scaleCd <= 0)
                 {
                     _scale = 1.3f;
@@ -230,7 +230,7 @@ namespace DrareVik.Sudoku.Shared
             }  
             if (_scaleCd2 > 0)
             {
-                _scaleCd2 -= x;
+                _scaleCd2 -= timeDelta;
                 if (_scaleCd2 <= 0)
                 {
                     _scale = 1.3f;
@@ -238,7 +238,7 @@ namespace DrareVik.Sudoku.Shared
             }
             if (_scaleCd3 > 0)
             {
-                _scaleCd3 -= x;
+                _scaleCd3 -= timeDelta;
                 if (_scaleCd3 <= 0)
                 {
                     _scale = 1.3f;
@@ -246,7 +246,7 @@ namespace DrareVik.Sudoku.Shared
             }
             if (_scaleCd4 > 0)
             {
-                _scaleCd4 -= x;
+                _scaleCd4 -= timeDelta;
                 if (_scaleCd4 <= 0)
                 {
                     _scale = 1.3f;
@@ -254,7 +254,7 @@ namespace DrareVik.Sudoku.Shared
             }
             if (_scaleCd5 > 0)
             {
-                _scaleCd5 -= x;
+                _scaleCd5 -= timeDelta;
                 if (_scaleCd5 <= 0)
                 {
                     _scale = 1.3f;
@@ -265,7 +265,7 @@ namespace DrareVik.Sudoku.Shared
 
             if (_colorCd1 > 0)
             {
-                _colorCd1 -= x;
+                _colorCd1 -= timeDelta;
                 if (_colorCd1 <= 0)
                 {
                     _colorTTL = 30;
@@ -274,7 +274,7 @@ namespace DrareVik.Sudoku.Shared
             }
             if (_colorCd2 > 0)
             {
-                _colorCd2 -= x;
+                _colorCd2 -= timeDelta;
                 if (_colorCd2 <= 0)
                 {
                     _colorTTL = 30;
@@ -283,7 +283,7 @@ namespace DrareVik.Sudoku.Shared
             }
             if (_colorCd3 > 0)
             {
-                _colorCd3 -= x;
+                _colorCd3 -= timeDelta;
                 if (_colorCd3 <= 0)
                 {
                     _colorTTL = 30;
@@ -293,7 +293,7 @@ namespace DrareVik.Sudoku.Shared
 
             if (_colorCd4 > 0)
             {
-                _colorCd4 -= x;
+                _colorCd4 -= timeDelta;
                 if (_colorCd4 <= 0)
                 {
                     _colorTTL4 = 30;
@@ -302,14 +302,14 @@ namespace DrareVik.Sudoku.Shared
             }
 
 
-            _colorTTL -= x;
+            _colorTTL -= timeDelta;
             _colorTTL = Math.Max(0, _colorTTL);
-            _colorTTL2 -= x;
+            _colorTTL2 -= timeDelta;
             _colorTTL2 = Math.Max(0, _colorTTL2);
 
-            _colorTTL4 -= x;
+            _colorTTL4 -= timeDelta;
             _colorTTL4 = Math.Max(0, _colorTTL4);
-            _colorTTL42 -= x;
+            _colorTTL42 -= timeDelta;
             _colorTTL42 = Math.Max(0, _colorTTL42);
 
 
@@ -319,15 +319,15 @@ namespace DrareVik.Sudoku.Shared
                 {
                     _glowPercent = 1;
                 }
-                _glowPercent += x * .25f;
+                _glowPercent += timeDelta * .25f;
                 _glowPercent = MathHelper.Min(1, _glowPercent);
             }
             else
             {
-                _glowPercent -= x * .25f;
+                _glowPercent -= timeDelta * .25f;
                 _glowPercent = MathHelper.Max(0, _glowPercent);
             }
-            mth.Update(Position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
+            _mouseTouchHandler.Update(Position - new Vector2(_backdrop.Width / 2f, _backdrop.Height / 2f) + new Vector2(0, VerticalOffsetTransition), _backdrop.Width, _backdrop.Height);
             _osc.Update(gameTime);
         }
         public void PlaySound()
@@ -343,7 +343,7 @@ namespace DrareVik.Sudoku.Shared
             Vector2 pos = new Vector2(Position.X, Position.Y + VerticalOffsetTransition);
             var backdrop = _backdrop;
 
-            if (mth.IsMouseDownAndIntersecting)
+            if (_mouseTouchHandler.IsMouseDownAndIntersecting)
             {
                 pos = new Vector2(Position.X, Position.Y + VerticalOffsetTransition + (_backdrop.Height - _backdropPressed.Height));
                 backdrop = _backdropPressed;
@@ -354,7 +354,7 @@ namespace DrareVik.Sudoku.Shared
                 backdrop = _backdropBlank;
             }
 
-            spriteBatch.Draw(backdrop, pos, null, color, i, new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
+            spriteBatch.Draw(backdrop, pos, null, color, _rotation, new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
 
             if (TileValue != 0 || _colorTTL > 0)
             {
@@ -369,7 +369,7 @@ namespace DrareVik.Sudoku.Shared
                     colorIndex = _colorIndex4;
                 }
 
-                spriteBatch.Draw(_backdropGlows[colorIndex], pos, null, color * _glowPercent, i, new Vector2(_backdropGlow.Texture.Width / 2f, _backdropGlow.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
+                spriteBatch.Draw(_backdropGlows[colorIndex], pos, null, color * _glowPercent, _rotation, new Vector2(_backdropGlow.Texture.Width / 2f, _backdropGlow.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
 
                 Vector2 shadow = new Vector2(5, -3);
 
@@ -379,7 +379,7 @@ namespace DrareVik.Sudoku.Shared
             }
             else
             {
-                spriteBatch.Draw(_backdropBlankGlows[_colorIndex], pos, null, color * .5f * _glowPercent, i, new Vector2(_backdropBlankGlow.Texture.Width / 2f, _backdropBlankGlow.Texture.Height / 2f), 1, SpriteEffects.None, 0f);
+                spriteBatch.Draw(_backdropBlankGlows[_colorIndex], pos, null, color * .5f * _glowPercent, _rotation, new Vector2(_backdropBlankGlow.Texture.Width / 2f, _backdropBlankGlow.Texture.Height / 2f), 1, SpriteEffects.None, 0f);
                 DrawDrawnNumbers(spriteBatch, pos);
             }
         }

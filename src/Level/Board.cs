@@ -149,7 +149,7 @@ namespace DrareVik.Sudoku.Shared.Level
                     tileValue: i + 1
                 );
 
-                _button.OnAction2 += (int TileValue) =>
+                _button.OnActionWithTileValue += (int TileValue) =>
                 {
                     if (!SolvingMode && !GameEnded)
                         SelectPlaceTile(TileValue);
@@ -172,7 +172,7 @@ namespace DrareVik.Sudoku.Shared.Level
                     drawTile: true
                 );
 
-                _button.OnAction2 += (int TileValue) =>
+                _button.OnActionWithTileValue += (int TileValue) =>
                 {
                     if (!SolvingMode && !GameEnded)
                         SelectDrawTile(TileValue);
