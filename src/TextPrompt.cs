@@ -7,7 +7,7 @@ namespace DrareVik.Sudoku.Shared
     /// <summary>
     /// a message prompt that floats up or down until it expires
     /// </summary>
-    public class TextPrompt2 : DisplayableObject
+    public class TextPrompt : DisplayableObject
     {
         private float TTL_MAX = 1.5f;
         private float _ttl;
@@ -26,7 +26,7 @@ namespace DrareVik.Sudoku.Shared
         private bool IsExpired => _ttl <= 0;
         public override bool SafeToRemove => IsExpired;
 
-        public TextPrompt2(string message, Vector2 position, Color color, int verticalDirection = 1, float maxTTL = 2, float scale = 1f, bool fade = false, bool centered = false)
+        public TextPrompt(string message, Vector2 position, Color color, int verticalDirection = 1, float maxTTL = 2, float scale = 1f, bool fade = false, bool centered = false)
         {
             _maxScale = scale;
             _fade = fade;

@@ -35,8 +35,8 @@ namespace DrareVik.Sudoku.Shared.Level
         private Vector2 animationTilePos = Vector2.One * -100;
         private Vector2 destinationTilePos = Vector2.One * -100;
 
-        private readonly List<TileActionButton> _actionButtons = new List<TileActionButton>();
-        private readonly List<TileActionButton> _actionButtons2 = new List<TileActionButton>();
+        private readonly List<TileActionButton> _placeButtons = new List<TileActionButton>();
+        private readonly List<TileActionButton> _drawButtons = new List<TileActionButton>();
 
         private Dictionary<int, int> _placedNumbers = new Dictionary<int, int>();
 
@@ -55,7 +55,7 @@ namespace DrareVik.Sudoku.Shared.Level
         private Texture2D2 _separatorTexture, _cursorTexture, _wrongTexture, _correctTexture;
 
         private int animationTileValueIndex = 0;
-        private bool animation1Active = false;
+        private bool placeAnimationActive = false;
         private bool placedCorrectly = false;
 
         private SoundEffect _incorrectSound, _correctSound, _correctSound2, _correctSound3;
@@ -110,10 +110,10 @@ namespace DrareVik.Sudoku.Shared.Level
 
         List<string> historyToReplay = new List<string>();
 
-        private List<Anim2> anim2s;
+        private List<SpriteAnimation> spriteAnimations;
 
 
-        private SpriteFontWithLetterSpacing font, font2;
+        private SpriteFontWithLetterSpacing font, mistakesFont;
 
         private readonly int BaseScore = 10;
         private readonly int ScoreMultiplierTTL = 30;
@@ -155,7 +155,7 @@ namespace DrareVik.Sudoku.Shared.Level
                         SelectPlaceTile(TileValue);
                 };
 
-                _actionButtons.Add(_button);
+                _placeButtons.Add(_button);
             }
 
             _pos = new Vector2(
@@ -178,7 +178,7 @@ namespace DrareVik.Sudoku.Shared.Level
                         SelectDrawTile(TileValue);
                 };
 
-                _actionButtons2.Add(_button);
+                _drawButtons.Add(_button);
             }
         }
 
@@ -279,7 +279,7 @@ namespace DrareVik.Sudoku.Shared.Level
 
         public void Hint()
         {
-            if (animation1Active)
+            if (placeAnimationActive)
             {
                 return;
             }
@@ -368,7 +368,7 @@ namespace DrareVik.Sudoku.Shared.Level
             GameEnded = false;
 
             _tileTextures = new List<Texture2D2>();
-            anim2s = new List<Anim2>();
+            spriteAnimations = new List<SpriteAnimation>();
         }
 
         public void LoadContent(ContentManager content)
@@ -483,7 +483,7 @@ namespace DrareVik.Sudoku.Shared.Level
 
             for (int i = 0; i < 9; i++)
             {
-                _actionButtons[i].UpdatePos(
+                _placeButtons[i].UpdatePos(
                     _pos + new Vector2((_tilePlusGap) * (i % 3), (_tilePlusGap) * (i / 3))
                 );
             }
@@ -495,17 +495,17 @@ namespace DrareVik.Sudoku.Shared.Level
 
             for (int i = 0; i < 9; i++)
             {
-                _actionButtons2[i].UpdatePos(
+                _drawButtons[i].UpdatePos(
                     _pos + new Vector2((_tilePlusGap) * (i % 3), (_tilePlusGap) * (i / 3))
                 );
             }
 
-            foreach (var _button in _actionButtons)
+            foreach (var _button in _placeButtons)
             {
                 _button.LoadContent(content);
             }
 
-            foreach (var _button in _actionButtons2)
+            foreach (var _button in _drawButtons)
             {
                 _button.LoadContent(content);
             }
@@ -538,15 +538,15 @@ namespace DrareVik.Sudoku.Shared.Level
             font = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, 400, 0.8f);
             font.LoadContent(content);
 
-            font2 = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, 400, 0.8f);
-            font2.LoadContent(content);
+            mistakesFont = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 27, 400, 0.8f);
+            mistakesFont.LoadContent(content);
 
         }
 
         public void TilePressed(int tileValue, int x, int y)
         {
 
-            if (_board[x, y].TileValue == 0 && !animation1Active && !SolvingMode)
+            if (_board[x, y].TileValue == 0 && !placeAnimationActive && !SolvingMode)
             {
                 
                 var type = "P"; if (DrawingMode) type = "D";
@@ -557,9 +557,9 @@ namespace DrareVik.Sudoku.Shared.Level
 
             if (!DrawingMode && selectedNumber != 0 && _board[x, y].TileValue == 0)
             {
-                if (animation1Active) return;
+                if (placeAnimationActive) return;
 
-                StartAnimation1(x, y);
+                StartPlaceAnimation(x, y);
                 return;
             }
 
@@ -639,14 +639,14 @@ namespace DrareVik.Sudoku.Shared.Level
         private int _prevX, _prevY;
 
 
-        private void StartAnimation1(int x, int y)
+        private void StartPlaceAnimation(int x, int y)
         {
             _prevX = x;
             _prevY = y;
 
-            placedCorrectly = _sudokuPuzzle.Solution[x, y] == selectedNumber ? true : false;
+            placedCorrectly = _sudokuPuzzle.Solution[x, y] == selectedNumber;
 
-            animation1Active = true;
+            placeAnimationActive = true;
 
             destinationTilePos = _board[x, y].Position;
             destinationNumber = selectedNumber;
@@ -663,9 +663,9 @@ namespace DrareVik.Sudoku.Shared.Level
         }
 
 
-        float _f = 6;
+        float delayStep = 6;
 
-        private void AnimationStuff(int c, int r, float TTLOffset, float leftBound, float rightBound, float lowerBound, float upperBound, int colourIndex)
+        private void AnimateBlockTile(int c, int r, float TTLOffset, float leftBound, float rightBound, float lowerBound, float upperBound, int colourIndex)
         {
             List<int> order = new List<int>() { 2, 3, 4, 1, 0, 8, 5, 7, 6 };
 
@@ -740,7 +740,7 @@ namespace DrareVik.Sudoku.Shared.Level
             int index;
             int incr = 1;
 
-            _f = 6;
+            delayStep = 6;
             if (_columns[c] >= 9)
             {
                 soundType = 2;
@@ -759,10 +759,10 @@ namespace DrareVik.Sudoku.Shared.Level
                         index += incr;
                         if (index < 0) index = order.Count - 1;
                         if (index >= order.Count) index = 0;
-                        _board[c, j].Colorise4(Math.Abs(r - j) * _f);
+                        _board[c, j].Colorise4(Math.Abs(r - j) * delayStep);
                     }
 
-                    _board[c, j].Animation(Math.Abs(r - j) * _f);
+                    _board[c, j].Animation(Math.Abs(r - j) * delayStep);
                 }
 
                 index = order.IndexOf((int)GameSaveFileInstance.GameSave.GlowColour);
@@ -776,10 +776,10 @@ namespace DrareVik.Sudoku.Shared.Level
                         index += incr;
                         if (index < 0) index = order.Count - 1;
                         if (index >= order.Count) index = 0;
-                        _board[c, j].Colorise4(Math.Abs(r - j) * _f);
+                        _board[c, j].Colorise4(Math.Abs(r - j) * delayStep);
                     }
 
-                    _board[c, j].Animation(Math.Abs(r - j) * _f);
+                    _board[c, j].Animation(Math.Abs(r - j) * delayStep);
                 }
             }
 
@@ -799,9 +799,9 @@ namespace DrareVik.Sudoku.Shared.Level
                         index += incr;
                         if (index < 0) index = order.Count - 1;
                         if (index >= order.Count) index = 0;
-                        _board[j, r].Colorise4(Math.Abs(c - j) * _f);
+                        _board[j, r].Colorise4(Math.Abs(c - j) * delayStep);
                     }
-                    _board[j, r].Animation(Math.Abs(c - j) * _f);
+                    _board[j, r].Animation(Math.Abs(c - j) * delayStep);
                 }
 
                 index = order.IndexOf((int)GameSaveFileInstance.GameSave.GlowColour);
@@ -815,10 +815,10 @@ namespace DrareVik.Sudoku.Shared.Level
                         index += incr;
                         if (index < 0) index = order.Count - 1;
                         if (index >= order.Count) index = 0;
-                        _board[j, r].Colorise4(Math.Abs(c - j) * _f);
+                        _board[j, r].Colorise4(Math.Abs(c - j) * delayStep);
                     }
 
-                    _board[j, r].Animation(Math.Abs(c - j) * _f);
+                    _board[j, r].Animation(Math.Abs(c - j) * delayStep);
                 }
             }
 
@@ -832,52 +832,52 @@ namespace DrareVik.Sudoku.Shared.Level
                 index = order.IndexOf((int)GameSaveFileInstance.GameSave.GlowColour);
                 incr = index < order.Count / 2 ? 1 : -1;
 
-                _f = 6;
+                delayStep = 6;
                 float TTLOffset = 0;
                 float leftBound = (c / 3) * 3;
                 float rightBound = leftBound + 3;
                 float lowerBound = (r / 3) * 3;
                 float upperBound = lowerBound + 3;
 
-                AnimationStuff(c, r, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c, r, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
 
                 index += incr;
                 if (index < 0) index = order.Count - 1;
                 if (index >= order.Count) index = 0;
 
                 TTLOffset = 1;
-                AnimationStuff(c + 1, r, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 1, r, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 1, r + 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 1, r - 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 1, r + 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 1, r - 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c, r + 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c, r - 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 1, r, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 1, r, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 1, r + 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 1, r - 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 1, r + 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 1, r - 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c, r + 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c, r - 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
 
                 index += incr;
                 if (index < 0) index = order.Count - 1;
                 if (index >= order.Count) index = 0;
 
                 TTLOffset = 2;
-                AnimationStuff(c - 2, r, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 2, r - 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 2, r + 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 2, r - 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 2, r + 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 2, r, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 2, r - 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 2, r + 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 2, r - 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 2, r + 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
 
-                AnimationStuff(c + 2, r, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 2, r - 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 2, r + 1, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 2, r - 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 2, r + 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 2, r, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 2, r - 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 2, r + 1, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 2, r - 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 2, r + 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
 
-                AnimationStuff(c, r + 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c, r - 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 1, r + 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c - 1, r - 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 1, r + 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
-                AnimationStuff(c + 1, r - 2, TTLOffset * _f, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c, r + 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c, r - 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 1, r + 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c - 1, r - 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 1, r + 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
+                AnimateBlockTile(c + 1, r - 2, TTLOffset * delayStep, leftBound, rightBound, lowerBound, upperBound, index);
             }
 
             
@@ -895,10 +895,10 @@ namespace DrareVik.Sudoku.Shared.Level
                     StartingScoreMultiplier = StartingScoreMultiplierHard;
 
 
-                int p = StartingScoreMultiplier - (int)time / ScoreMultiplierTTL;
-                p = Math.Max(1, p);
+                int scoreMultiplier = StartingScoreMultiplier - (int)time / ScoreMultiplierTTL;
+                scoreMultiplier = Math.Max(1, scoreMultiplier);
 
-                bonusScore = p * bonusScore;
+                bonusScore = scoreMultiplier * bonusScore;
 
                 score += bonusScore;
 
@@ -931,12 +931,12 @@ namespace DrareVik.Sudoku.Shared.Level
 
                 if (!Options.Rainbow)
                 {
-                    float _f2 = 3;
+                    float spiralDelayStep = 3;
 
-                    spiralOrder(6, _f2);
+                    spiralOrder(6, spiralDelayStep);
 
-                    _f = 14;
-                    waveOrder((5) + (int)(87 * _f2 / 14), _f);
+                    delayStep = 14;
+                    waveOrder((5) + (int)(87 * spiralDelayStep / delayStep), delayStep);
                     
                 }
                 else
@@ -982,7 +982,7 @@ namespace DrareVik.Sudoku.Shared.Level
             }
         }
 
-        public void spiralOrder(int i, float _f = 6)
+        public void spiralOrder(int i, float delayStep = 6)
         {
             int left = 0, right = _board.GetLength(0) - 1;
             int top = 0, bottom = _board.GetLength(1) - 1;
@@ -991,13 +991,13 @@ namespace DrareVik.Sudoku.Shared.Level
             {
                 for (int c = top; c <= bottom; c++)
                 {
-                    _board[c, left].Animation2(i * _f);
+                    _board[c, left].Animation2(i * delayStep);
 
                     i++;
                 }
                 for (int c = left + 1; c <= right; c++)
                 {
-                    _board[bottom, c].Animation2(i * _f);
+                    _board[bottom, c].Animation2(i * delayStep);
 
                     i++;
                 }
@@ -1006,14 +1006,14 @@ namespace DrareVik.Sudoku.Shared.Level
                 {
                     for (int r = bottom - 1; r > top; r--)
                     {
-                        _board[r, right].Animation2(i * _f);
+                        _board[r, right].Animation2(i * delayStep);
 
                         i++;
                     }
 
                     for (int c = right; c > left; c--)
                     {
-                        _board[top, c].Animation2(i * _f);
+                        _board[top, c].Animation2(i * delayStep);
 
                         i++;
                     }
@@ -1026,7 +1026,7 @@ namespace DrareVik.Sudoku.Shared.Level
             }
         }
 
-        public void waveOrder(int i, float _f = 6, bool anim4 = false)
+        public void waveOrder(int i, float delayStep = 6, bool anim4 = false)
         {
             int left = 0, right = _board.GetLength(0) - 1;
             int top = 0, bottom = _board.GetLength(1) - 1;
@@ -1037,21 +1037,21 @@ namespace DrareVik.Sudoku.Shared.Level
                 {
                     if (anim4)
                     {
-                        _board[c, left].Animation4(i * _f);
+                        _board[c, left].Animation4(i * delayStep);
                     } else
                     {
-                        _board[c, left].Animation3(i * _f);
+                        _board[c, left].Animation3(i * delayStep);
                     }
                 }
                 for (int c = left + 1; c <= right; c++)
                 {
                     if (anim4)
                     {
-                        _board[bottom, c].Animation4(i * _f);
+                        _board[bottom, c].Animation4(i * delayStep);
                     }
                     else
                     {
-                        _board[bottom, c].Animation3(i * _f);
+                        _board[bottom, c].Animation3(i * delayStep);
                     }
                 }
 
@@ -1061,11 +1061,11 @@ namespace DrareVik.Sudoku.Shared.Level
                     {
                         if (anim4)
                         {
-                            _board[r, right].Animation4(i * _f);
+                            _board[r, right].Animation4(i * delayStep);
                         }
                         else
                         {
-                            _board[r, right].Animation3(i * _f);
+                            _board[r, right].Animation3(i * delayStep);
                         }
                     }
 
@@ -1073,11 +1073,11 @@ namespace DrareVik.Sudoku.Shared.Level
                     {
                         if (anim4)
                         {
-                            _board[top, c].Animation4(i * _f);
+                            _board[top, c].Animation4(i * delayStep);
                         }
                         else
                         {
-                            _board[top, c].Animation3(i * _f);
+                            _board[top, c].Animation3(i * delayStep);
                         }
                     }
                 }
@@ -1123,13 +1123,13 @@ namespace DrareVik.Sudoku.Shared.Level
 
 
             var TTLOffset = 5;
-            float _f = 8;
+            float delayStep = 8;
             for (int r = left; r <= right; r++)
             {
                 for (int c = top; c <= bottom; c++)
                 {
-                    _board[c, r].Animation3(TTLOffset * _f);
-                    _board[c, r].Colorise(TTLOffset * _f);
+                    _board[c, r].Animation3(TTLOffset * delayStep);
+                    _board[c, r].Colorise(TTLOffset * delayStep);
                     _board[c, r].ColoriseIndex(order[r]);
                 }
 
@@ -1143,40 +1143,40 @@ namespace DrareVik.Sudoku.Shared.Level
             {
                 for (int r = left; r <= right; r++)
                 {
-                    _board[c, r].Animation4(TTLOffset * _f);
-                    _board[c, r].Colorise2(TTLOffset * _f);
+                    _board[c, r].Animation4(TTLOffset * delayStep);
+                    _board[c, r].Colorise2(TTLOffset * delayStep);
                 }
                 TTLOffset++;
             }
 
 
             TTLOffset = TTLOffset - 3;
-            _f = 12;
+            delayStep = 12;
             while (left <= right && top <= bottom)
             {
                 for (int c = top; c <= bottom; c++)
                 {
-                    _board[c, left].Animation5(TTLOffset * _f);
-                    _board[c, left].Colorise3(TTLOffset * _f);
+                    _board[c, left].Animation5(TTLOffset * delayStep);
+                    _board[c, left].Colorise3(TTLOffset * delayStep);
                 }
                 for (int c = left + 1; c <= right; c++)
                 {
-                    _board[bottom, c].Animation5(TTLOffset * _f);
-                    _board[bottom, c].Colorise3(TTLOffset * _f);
+                    _board[bottom, c].Animation5(TTLOffset * delayStep);
+                    _board[bottom, c].Colorise3(TTLOffset * delayStep);
                 }
 
                 if (left < right && top < bottom)
                 {
                     for (int r = bottom - 1; r > top; r--)
                     {
-                        _board[r, right].Animation5(TTLOffset * _f);
-                        _board[r, right].Colorise3(TTLOffset * _f);
+                        _board[r, right].Animation5(TTLOffset * delayStep);
+                        _board[r, right].Colorise3(TTLOffset * delayStep);
                     }
 
                     for (int c = right; c > left; c--)
                     {
-                        _board[top, c].Animation5(TTLOffset * _f);
-                        _board[top, c].Colorise3(TTLOffset * _f);
+                        _board[top, c].Animation5(TTLOffset * delayStep);
+                        _board[top, c].Colorise3(TTLOffset * delayStep);
                     }
                 }
 
@@ -1249,7 +1249,7 @@ namespace DrareVik.Sudoku.Shared.Level
                 TTLForSparkle2 = maxTTLForSparkle2;
             }
 
-            if (TTL == 0 && !animation1Active && historyToReplay.Count > historyIndex && SolvingMode)
+            if (TTL == 0 && !placeAnimationActive && historyToReplay.Count > historyIndex && SolvingMode)
             {
                 TTL = maxTTL;
 
@@ -1261,29 +1261,29 @@ namespace DrareVik.Sudoku.Shared.Level
                         TTL = maxTTL / 2;
                     }
                 }
-                var hti = historyToReplay[historyIndex];
+                var historyItem = historyToReplay[historyIndex];
                 historyIndex++;
                 
 
-                if (selectedNumber != int.Parse(hti[0].ToString()) 
-                    || (hti[3].ToString() == "P" && DrawingMode)
-                    || (hti[3].ToString() == "D" && !DrawingMode))
+                if (selectedNumber != int.Parse(historyItem[0].ToString()) 
+                    || (historyItem[3].ToString() == "P" && DrawingMode)
+                    || (historyItem[3].ToString() == "D" && !DrawingMode))
                 {
-                    char type = hti[3];
+                    char type = historyItem[3];
 
                     if (type.ToString() == "P")
                     {
                         
-                        SelectPlaceTile(int.Parse(hti[0].ToString()));
+                        SelectPlaceTile(int.Parse(historyItem[0].ToString()));
                     } else
                     {
-                        SelectDrawTile(int.Parse(hti[0].ToString()));
+                        SelectDrawTile(int.Parse(historyItem[0].ToString()));
                     }
                 }
 
                 TilePressed(0, 
-                        int.Parse(hti[1].ToString()), 
-                        int.Parse(hti[2].ToString())
+                        int.Parse(historyItem[1].ToString()), 
+                        int.Parse(historyItem[2].ToString())
                         );
             }
 
@@ -1295,7 +1295,7 @@ namespace DrareVik.Sudoku.Shared.Level
                 }
             }
 
-            float c = (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
+            float timeDelta = (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
 
             if (!GameEnded && !SolvingMode)
             {
@@ -1312,13 +1312,13 @@ namespace DrareVik.Sudoku.Shared.Level
             }
 
 
-            if (animation1Active)
+            if (placeAnimationActive)
             {
-                animationTilePos += _animationVelocity * c;
+                animationTilePos += _animationVelocity * timeDelta;
 
                 if (animationTilePos.Y + _animationVelocity.Y < destinationTilePos.Y)
                 {
-                    animation1Active = false;
+                    placeAnimationActive = false;
 
                     if (placedCorrectly)
                     {
@@ -1341,8 +1341,8 @@ namespace DrareVik.Sudoku.Shared.Level
 
                         PlayIncorrectSound();
                         Random r = new Random();
-                        anim2s.Add(
-                            new Anim2()
+                        spriteAnimations.Add(
+                            new SpriteAnimation()
                             {
                                 Texture = _tileTextures[animationTileValueIndex],
                                 AnimationVelocity = new Vector2(-2, -5),
@@ -1357,8 +1357,8 @@ namespace DrareVik.Sudoku.Shared.Level
                         );
                     }
 
-                    anim2s.Add(
-                        new Anim2()
+                    spriteAnimations.Add(
+                        new SpriteAnimation()
                         {
                             Texture = placedCorrectly ? _correctTexture : _wrongTexture,
                             AnimationVelocity = Vector2.Zero,
@@ -1383,27 +1383,27 @@ namespace DrareVik.Sudoku.Shared.Level
 
             DisplayableObject.RemoveDestroyedObjects(_messages);
 
-            for (int i = 0; i < anim2s.Count; i++)
+            for (int i = 0; i < spriteAnimations.Count; i++)
             {
-                if (anim2s[i].Position.Y > Resolution.ScreenHeight || anim2s[i].Scale > anim2s[i].ScaleMax)
+                if (spriteAnimations[i].Position.Y > Resolution.ScreenHeight || spriteAnimations[i].Scale > spriteAnimations[i].ScaleMax)
                 {
-                    anim2s.RemoveAt(i);
+                    spriteAnimations.RemoveAt(i);
                     break;
                 }
             }
 
-            for (int i = 0; i < anim2s.Count; i++)
+            for (int i = 0; i < spriteAnimations.Count; i++)
             {
-                anim2s[i].Rotation += anim2s[i].RotationSpeed * c;
-                anim2s[i].AnimationVelocity += anim2s[i].AnimationVelocityAcceleration * c;
-                anim2s[i].Position += anim2s[i].AnimationVelocity * c;
-                anim2s[i].Scale += anim2s[i].ScaleSpeed * c;
+                spriteAnimations[i].Rotation += spriteAnimations[i].RotationSpeed * timeDelta;
+                spriteAnimations[i].AnimationVelocity += spriteAnimations[i].AnimationVelocityAcceleration * timeDelta;
+                spriteAnimations[i].Position += spriteAnimations[i].AnimationVelocity * timeDelta;
+                spriteAnimations[i].Scale += spriteAnimations[i].ScaleSpeed * timeDelta;
             }
 
             CheckIsLevelComplete();
 
 
-            foreach (var _button in _actionButtons)
+            foreach (var _button in _placeButtons)
             {
                 if (!_placedNumbers.ContainsKey(_button.TileValue) || _placedNumbers[_button.TileValue] < 9)
                 {
@@ -1411,7 +1411,7 @@ namespace DrareVik.Sudoku.Shared.Level
                 }
             }
 
-            foreach (var _button in _actionButtons2)
+            foreach (var _button in _drawButtons)
             {
                 _button.Update(gameTime);
             }
@@ -1420,7 +1420,7 @@ namespace DrareVik.Sudoku.Shared.Level
 
         private void AddMessage(string message, Vector2 position, Color color, int verticalDirection = 1, float maxTTL = 2f, float scale = 1f, bool fade = false, bool centered = false)
         {
-            TextPrompt2 textPrompt = new TextPrompt2(message, position, color, verticalDirection, maxTTL, scale, fade, centered);
+            TextPrompt textPrompt = new TextPrompt(message, position, color, verticalDirection, maxTTL, scale, fade, centered);
             textPrompt.LoadContent(_content);
 
             _messages.Add(textPrompt);
@@ -1429,7 +1429,7 @@ namespace DrareVik.Sudoku.Shared.Level
         {
             foreach (var message in _messages)
             {
-                ((TextPrompt2)message).Update(gameTime);
+                ((TextPrompt)message).Update(gameTime);
             }
         }
 
@@ -1535,7 +1535,7 @@ namespace DrareVik.Sudoku.Shared.Level
                     _board[i, j].Draw(spriteBatch, Color.White);
                 }
             }
-            foreach (var _button in _actionButtons)
+            foreach (var _button in _placeButtons)
             {
                 if (!_placedNumbers.ContainsKey(_button.TileValue) || _placedNumbers[_button.TileValue] < 9)
                 {
@@ -1543,7 +1543,7 @@ namespace DrareVik.Sudoku.Shared.Level
                 }
             }
 
-            foreach (var _button in _actionButtons2)
+            foreach (var _button in _drawButtons)
             {
                 _button.Draw(spriteBatch, Color.White);
             }
@@ -1683,18 +1683,18 @@ namespace DrareVik.Sudoku.Shared.Level
             {
                 sStr = mistakes.ToString("D1");
 
-                font2.DrawString(
+                mistakesFont.DrawString(
                     spriteBatch,
                     sStr,
                     pos + new Vector2(
-                        14 - font2.MeasureString(sStr).X / 2, 
+                        14 - mistakesFont.MeasureString(sStr).X / 2, 
                         -font.MeasureString(sStr).Y / 2 
                     ),
                     Color.Black * 0.5f);
 
                 spriteBatch.Draw(
                     _mistakeRed,
-                    position: pos + new Vector2(2 - font2.MeasureString(sStr).X / 2, 15 - font.MeasureString(sStr).Y / 2),
+                    position: pos + new Vector2(2 - mistakesFont.MeasureString(sStr).X / 2, 15 - font.MeasureString(sStr).Y / 2),
                     null,
                     Color.White,
                     0,
@@ -1708,7 +1708,7 @@ namespace DrareVik.Sudoku.Shared.Level
 
 
             // ANIMATIONS 
-            if (animation1Active)
+            if (placeAnimationActive)
             {
                 spriteBatch.Draw(_tileTextures[animationTileValueIndex],
                 animationTilePos,
@@ -1721,16 +1721,16 @@ namespace DrareVik.Sudoku.Shared.Level
                 0f);
             }
 
-            for (int i = 0; i < anim2s.Count; i++)
+            for (int i = 0; i < spriteAnimations.Count; i++)
             {
                 spriteBatch.Draw(
-                    anim2s[i].Texture,
-                    anim2s[i].Position,
+                    spriteAnimations[i].Texture,
+                    spriteAnimations[i].Position,
                     null,
-                    Color.White * (anim2s[i].ScaleMax - anim2s[i].Scale),
-                    anim2s[i].Rotation,
-                    new Vector2(anim2s[i].Texture.Texture.Width / 2f, anim2s[i].Texture.Texture.Height / 2f),
-                    anim2s[i].Scale,
+                    Color.White * (spriteAnimations[i].ScaleMax - spriteAnimations[i].Scale),
+                    spriteAnimations[i].Rotation,
+                    new Vector2(spriteAnimations[i].Texture.Texture.Width / 2f, spriteAnimations[i].Texture.Texture.Height / 2f),
+                    spriteAnimations[i].Scale,
                     SpriteEffects.None,
                     0f);
             }
@@ -1769,7 +1769,7 @@ namespace DrareVik.Sudoku.Shared.Level
             spriteBatch.DrawString(spriteFont, "r " + _prevY + ":", new Vector2(posDebug.X, posDebug.Y + gapDebug * (countDebug++)), Color.White);
         }
 
-        public class Anim2
+        public class SpriteAnimation
         {
             public Texture2D2 Texture;
             public Vector2 AnimationVelocity;
