@@ -17,8 +17,8 @@ namespace DrareVik.Sudoku.Shared
         private SpriteBatch _spriteBatch;
 
         private readonly InputHandler _ih;
-        private readonly InputHandler _ih2;
-        private readonly TouchInputHandler _tih;
+        private readonly InputHandler _debugComboInputHandler;
+        private readonly TouchInputHandler _debugComboTouchHandler;
 
         private PopUpScreen _confirmAbandonPopup;
         private PopUpScreen _confirmExitPopup;
@@ -66,38 +66,38 @@ namespace DrareVik.Sudoku.Shared
 
             _ih = new InputHandler();
 
-            _ih2 = new InputHandler();
-            _ih2.OnLeftPress += () =>
+            _debugComboInputHandler = new InputHandler();
+            _debugComboInputHandler.OnLeftPress += () =>
             {
                 currTouchCombo += "L";
             };
-            _ih2.OnRightPress += () =>
+            _debugComboInputHandler.OnRightPress += () =>
             {
                 currTouchCombo += "R";
             };
-            _ih2.OnUpPress += () =>
+            _debugComboInputHandler.OnUpPress += () =>
             {
                 currTouchCombo += "U";
             };
-            _ih2.OnDownPress += () =>
+            _debugComboInputHandler.OnDownPress += () =>
             {
                 currTouchCombo += "D";
             };
 
-            _tih = new TouchInputHandler(30);
-            _tih.MoveLeftTrigger += () =>
+            _debugComboTouchHandler = new TouchInputHandler(30);
+            _debugComboTouchHandler.MoveLeftTrigger += () =>
             {
                 currTouchCombo += "L";
             };
-            _tih.MoveRightTrigger += () =>
+            _debugComboTouchHandler.MoveRightTrigger += () =>
             {
                 currTouchCombo += "R";
             };
-            _tih.MoveUpTrigger += () => 
+            _debugComboTouchHandler.MoveUpTrigger += () => 
             {
                 currTouchCombo += "U";
             };
-            _tih.MoveDownTrigger += () => 
+            _debugComboTouchHandler.MoveDownTrigger += () => 
             {
                 currTouchCombo += "D";
             };
@@ -111,9 +111,9 @@ namespace DrareVik.Sudoku.Shared
 
         private string currTouchCombo = "";
 
-        private string _UUDDLL = "UUDDLL";
-        private string _UUDDRR = "UUDDRR";
-        private string _UUDDLR = "UUDDLR";
+        private string _textureScaleCombo = "UUDDLL";
+        private string _fontScaleCombo = "UUDDRR";
+        private string _debugModeCombo = "UUDDLR";
 
         protected override void Initialize()
         {
@@ -275,13 +275,13 @@ namespace DrareVik.Sudoku.Shared
             Components.Add(_creditsScreen);
             _creditsScreen.LoadContent(Content);
             _creditsScreen.Hide();
-            _creditsScreen.OnBackClick += LevelSelectScreen_HomeClick;
+            _creditsScreen.OnBackClick += MenuScreen_BackClick;
 
             _scoreScreen = new ScoreScreen(this, _spriteBatch, Content);
             Components.Add(_scoreScreen);
             _scoreScreen.LoadContent(Content);
             _scoreScreen.Hide();
-            _scoreScreen.OnBackClick += LevelSelectScreen_HomeClick;
+            _scoreScreen.OnBackClick += MenuScreen_BackClick;
 
             _optionsScreen = new OptionsScreen(this, _spriteBatch, Content);
             Components.Add(_optionsScreen);
@@ -298,12 +298,12 @@ namespace DrareVik.Sudoku.Shared
             _difficultySelectScreen.OnMediumClick += DifficultySelectScreen_OnMediumClick;
             _difficultySelectScreen.OnHardClick += DifficultySelectScreen_OnHardClick;
             _difficultySelectScreen.OnResumeClick += DifficultySelectScreen_OnResumeClick;
-            _difficultySelectScreen.OnBackClick += LevelSelectScreen_HomeClick;
+            _difficultySelectScreen.OnBackClick += MenuScreen_BackClick;
 
             this._gameplayScreen.LoadContent(Content);
             Components.Add(_gameplayScreen);
             this._gameplayScreen.Hide();
-            this._gameplayScreen.OnBackClick += GameplayScreen_BacKClick;
+            this._gameplayScreen.OnBackClick += GameplayScreen_BackClick;
             this._gameplayScreen.OnLevelComplete += GameplayScreen_OnLevelComplete;
             this._gameplayScreen.OnInfoClick += GameplayScreen_OnInfoClick;
 
@@ -393,7 +393,7 @@ namespace DrareVik.Sudoku.Shared
 
         }
 
-        private void GameplayScreen_BacKClick()
+        private void GameplayScreen_BackClick()
         {
             _activeScreenHandler.TransitionTo(_startScreen, false);
         }
@@ -413,15 +413,14 @@ namespace DrareVik.Sudoku.Shared
         {
             _gameplayScreen.Hide();
 
-            int diff = difficulty;
             SudokuGenerator gen = new SudokuGenerator();
 
-            int numback = 40;
+            int numBack = 40;
 
-            if (diff == 1) numback = 33;
-            if (diff == 2) numback = 25;
+            if (difficulty == 1) numBack = 33;
+            if (difficulty == 2) numBack = 25;
 
-            SudokuPuzzle puz = gen.Generate(3, numback);
+            SudokuPuzzle puz = gen.Generate(3, numBack);
             puz.GameDifficulty = (GameDifficulty)difficulty;
 
             GameSaveFileInstance.GameSave.SudokuPuzzle = puz;
@@ -518,7 +517,7 @@ namespace DrareVik.Sudoku.Shared
             _activeScreenHandler.TransitionTo(_gameplayScreen, false);
         }
 
-        private void LevelSelectScreen_HomeClick()
+        private void MenuScreen_BackClick()
         {
             _activeScreenHandler.ToggleTo(_startScreen);
         }
@@ -545,16 +544,16 @@ namespace DrareVik.Sudoku.Shared
 
         private void ConfirmPopup_YesClick()
         {
-            GameDifficulty difficultyDiff = (GameDifficulty)_diff;
+            GameDifficulty difficulty = (GameDifficulty)_diff;
 
             SudokuGenerator gen = new SudokuGenerator();
             int numBack = 40;
 
-            if (difficultyDiff == GameDifficulty.Medium) numBack = 33;
-            if (difficultyDiff == GameDifficulty.Hard) numBack = 25;
+            if (difficulty == GameDifficulty.Medium) numBack = 33;
+            if (difficulty == GameDifficulty.Hard) numBack = 25;
 
             SudokuPuzzle puz = gen.Generate(3, numBack);
-            puz.GameDifficulty = difficultyDiff;
+            puz.GameDifficulty = difficulty;
 
             GameSaveFileInstance.GameSave.SudokuPuzzle = puz;
             _gameSaver.SaveGame(GameSaveFileInstance.GameSave);
@@ -696,21 +695,21 @@ namespace DrareVik.Sudoku.Shared
 
             if (_loaded)
             {
-                this._ih2.Update();
-                this._tih.Update();
+                this._debugComboInputHandler.Update();
+                this._debugComboTouchHandler.Update();
 
-                currTouchCombo = currTouchCombo.Substring(Math.Max(0, currTouchCombo.Length - _UUDDLL.Length));
-                if (currTouchCombo == _UUDDLL)
+                currTouchCombo = currTouchCombo.Substring(Math.Max(0, currTouchCombo.Length - _textureScaleCombo.Length));
+                if (currTouchCombo == _textureScaleCombo)
                 {
                     currTouchCombo = "";
                     ToggleTextureScale();
                 } //UUDDLL
-                else if (currTouchCombo == _UUDDRR)
+                else if (currTouchCombo == _fontScaleCombo)
                 { //UUDDRR
                     currTouchCombo = "";
                     this.ToggleFontScale();
                 }
-                else if (currTouchCombo == _UUDDLR)
+                else if (currTouchCombo == _debugModeCombo)
                 { //UUDDLR
                     currTouchCombo = "";
                     Options.DebugMode = !Options.DebugMode;
@@ -750,7 +749,7 @@ namespace DrareVik.Sudoku.Shared
 
             if (this._texturesToLoad.Count > 0 && this._texturesLoading.Count == 0)
             {
-                for (int i = 2; i > 0 && this._texturesToLoad.Count > 0; i--)
+                for (int i = NoOfTexturesToLoadInBatch; i > 0 && this._texturesToLoad.Count > 0; i--)
                 {
                     ContentManager2 cm = new ContentManager2(Content);
 
@@ -763,7 +762,7 @@ namespace DrareVik.Sudoku.Shared
             if (_texturesLoading.Count > 0)
             {
                 _loadingString = _loadingString + '.';
-                int i = 2;
+                int i = NoOfTexturesToLoadInBatch;
                 while (i > 0 && _texturesLoading.Count > 0)
                 {
                     i--;
@@ -872,12 +871,12 @@ namespace DrareVik.Sudoku.Shared
             int i = 0;
             int debugYWidth = 20;
             Vector2 pos = new Vector2(70, 70);
-            DrawShadowedString(font, "Resolution: " + Resolution.Width + "x" + Resolution.Height, pos + new Vector2(0f, (float)(debugYWidth * i++)), Color.White);
-            DrawShadowedString(font, "Screen: " + Resolution.ScreenWidth + "x" + Resolution.ScreenHeight, pos + new Vector2(0f, (float)(debugYWidth * i++)), Color.White);
-            DrawShadowedString(font, "Virtual Resolution: " + Resolution.VirtualWidth + "x" + Resolution.VirtualHeight, pos + new Vector2(0f, (float)(debugYWidth * i++)), Color.White);
-            DrawShadowedString(font, "Scale: " + Resolution.Scale.ToString(), pos + new Vector2(0f, (float)(debugYWidth * i++)), Color.White);
-            DrawShadowedString(font, "VerticalOffsetScale: " + Resolution.VerticalOffsetScale.ToString(), pos + new Vector2(0f, (float)(debugYWidth * i++)), Color.White);
-            DrawShadowedString(font, "HorizontalOffsetScale: " + Resolution.HorizontalOffsetScale.ToString(), pos + new Vector2(0f, (float)(debugYWidth * i++)), Color.White);
+            DrawShadowedString(font, "Resolution: " + Resolution.Width + "x" + Resolution.Height, pos + new Vector2(0f, debugYWidth * i++), Color.White);
+            DrawShadowedString(font, "Screen: " + Resolution.ScreenWidth + "x" + Resolution.ScreenHeight, pos + new Vector2(0f, debugYWidth * i++), Color.White);
+            DrawShadowedString(font, "Virtual Resolution: " + Resolution.VirtualWidth + "x" + Resolution.VirtualHeight, pos + new Vector2(0f, debugYWidth * i++), Color.White);
+            DrawShadowedString(font, "Scale: " + Resolution.Scale.ToString(), pos + new Vector2(0f, debugYWidth * i++), Color.White);
+            DrawShadowedString(font, "VerticalOffsetScale: " + Resolution.VerticalOffsetScale.ToString(), pos + new Vector2(0f, debugYWidth * i++), Color.White);
+            DrawShadowedString(font, "HorizontalOffsetScale: " + Resolution.HorizontalOffsetScale.ToString(), pos + new Vector2(0f, debugYWidth * i++), Color.White);
         }
 
         private void DrawShadowedString(SpriteFont2 font, string value, Vector2 position, Color color)
