@@ -14,11 +14,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 {
     public class LevelCompletePopUpScreen : GameScreen
     {
-        private readonly MenuIconButton _replaceButton;
+        private readonly MenuIconButton _replayButton;
         private readonly MenuIconButton _historyButton;
         private readonly MenuIconButton _homeButton;
         private Texture2D2 _backdrop;
-        private Texture2D2 _backdrop2;
+        private Texture2D2 _innerBackdrop;
         private Texture2D _transitionOverlay;
         private Texture2D2 _scoreSeparator;
         private Texture2D2 _bannerTexture;
@@ -29,14 +29,14 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         private SoundEffect _medalSound;
         private SoundEffect _scoreSound;
 
-        private bool _medal1SoundBool = false;
-        private bool _medal2SoundBool = false;
-        private bool _medal3SoundBool = false;
+        private bool _medal1SoundPlayed = false;
+        private bool _medal2SoundPlayed = false;
+        private bool _medal3SoundPlayed = false;
 
-        private bool _score1 = false;
-        private bool _score2 = false;
-        private bool _score3 = false;
-        private bool _score4 = false;
+        private bool _score1SoundPlayed = false;
+        private bool _score2SoundPlayed = false;
+        private bool _score3SoundPlayed = false;
+        private bool _score4SoundPlayed = false;
 
         public int DifficultyCompleted { get; set; }
 
@@ -53,7 +53,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         private bool buttonsVisible = false;
         private string _text = "you did it!";
         private SpriteFontWithLetterSpacing spriteFont;
-        private SpriteFontWithLetterSpacing spriteFont2;
+        private SpriteFontWithLetterSpacing bannerFont;
 
         public event InputEventWithInt OnContinueClick = (int c) => { };
         public event InputEvent OnExitClick = () => { };
@@ -72,7 +72,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             float _replayY = Resolution.ScreenHeight / 2f + 330f + 50f * Resolution.VerticalOffsetScale - 50f;
             int offset = 120;
 
-            _replaceButton = new MenuIconButton(
+            _replayButton = new MenuIconButton(
                 game,
                 new Vector2(Resolution.ScreenWidth / 2f - offset, _replayY),
                 "soundOn",
@@ -81,7 +81,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 "button_replay_pressed",
                 SoundPaths.NewGame);
 
-            _replaceButton.OnAction += () => {
+            _replayButton.OnAction += () => {
                 if (Visible == false)
                     return;
 
@@ -146,7 +146,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         {
             ContentManager2 cm = new ContentManager2(content);
             _backdrop = cm.Load<Texture2D2>("Assets/sudoku/panel_light");
-            _backdrop2 = cm.Load<Texture2D2>("Assets/sudoku/panel_inner");
+            _innerBackdrop = cm.Load<Texture2D2>("Assets/sudoku/panel_inner");
             _transitionOverlay = content.Load<Texture2D>("Assets/pixel8-grey");
 
             _scoreSeparator = cm.Load<Texture2D2>("Assets/sudoku/score_separator");
@@ -162,10 +162,10 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             spriteFont = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 32, 400, 0.85f);
             spriteFont.LoadContent(content);
 
-            spriteFont2 = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 55, 400, 0.8f);
-            spriteFont2.LoadContent(content);
+            bannerFont = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 55, 400, 0.8f);
+            bannerFont.LoadContent(content);
 
-            _replaceButton.LoadContent(content);
+            _replayButton.LoadContent(content);
             _historyButton.LoadContent(content);
             _homeButton.LoadContent(content);
         }
@@ -188,7 +188,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             float currY = Resolution.ScreenHeight / 2f + 330f + 50f * Resolution.VerticalOffsetScale - 50f;
             int offset = 120;
 
-            _replaceButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f - offset, currY));
+            _replayButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f - offset, currY));
             _historyButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f, currY));
             _homeButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f + offset, currY));
         }
@@ -248,14 +248,14 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 _transitionTrackerTTL[i] = 0;
             }
 
-            _medal1SoundBool = false;
-            _medal2SoundBool = false;
-            _medal3SoundBool = false;
+            _medal1SoundPlayed = false;
+            _medal2SoundPlayed = false;
+            _medal3SoundPlayed = false;
 
-            _score1 = false;
-            _score2 = false;
-            _score3 = false;
-            _score4 = false;
+            _score1SoundPlayed = false;
+            _score2SoundPlayed = false;
+            _score3SoundPlayed = false;
+            _score4SoundPlayed = false;
         }
 
         private float GetPercent(int transitionIndex)
@@ -276,7 +276,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             return _transitionTrackerTTL[transitionIndex];
         }
 
-        public class textStuff
+        public class ListItem
         {
             public string text;
             public Vector2 pos;
@@ -307,11 +307,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             _ih.Update();
 
-            float dT = (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
+            float timeDelta = (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
 
-            transitionOffset = Math.Max(transitionOffset - 6 * dT * (transitionOffset / MAX_TRANSITION_OFFSET), 0);
+            transitionOffset = Math.Max(transitionOffset - 6 * timeDelta * (transitionOffset / MAX_TRANSITION_OFFSET), 0);
 
-            _replaceButton.Update(gameTime);
+            _replayButton.Update(gameTime);
             _historyButton.Update(gameTime);
             _homeButton.Update(gameTime);
 
@@ -320,34 +320,33 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
         public override void Draw(GameTime gameTime)
         {
-            float x = transitionOffset;
             Color highLightColor = Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);
-            float a = ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);
+            float alpha = ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);
             Color TextColor = new Color(109, 84, 58);
             Color TextColorShadow = new Color(229, 229, 229);
-            Color listColor = new Color(96, 96, 96) * a;
-            Color listHighlightColor = new Color(211, 191, 143) * a;
-            Color scoreColor = new Color(96, 96, 96) * a;
-            Color scoreHighLightColor = new Color(236, 227, 206) * a;
+            Color listColor = new Color(96, 96, 96) * alpha;
+            Color listHighlightColor = new Color(211, 191, 143) * alpha;
+            Color scoreColor = new Color(96, 96, 96) * alpha;
+            Color scoreHighLightColor = new Color(236, 227, 206) * alpha;
 
             spriteBatch.Draw(_transitionOverlay,
                     new Vector2(0, 0), new Rectangle(0, 0, 1, 1), Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET), 0,
                     Vector2.Zero, new Vector2(Resolution.ScreenWidth, Resolution.ScreenHeight) + Vector2.One, SpriteEffects.None, 0);
 
-            var list1 = new List<textStuff>();
+            var listItems = new List<ListItem>();
             int listVertOffset = 27;
             int listheight = 65;
             float defaultWidth = 440;
 
             float height = 55 + listVertOffset * 11;
-            Vector2 backPos = new Vector2(Resolution.ScreenWidth / 2f - defaultWidth / 2f, (Resolution.ScreenHeight / 2f) - 85 + x * 0.5f);
+            Vector2 backPos = new Vector2(Resolution.ScreenWidth / 2f - defaultWidth / 2f, (Resolution.ScreenHeight / 2f) - 85 + transitionOffset * 0.5f);
             PanelDrawer.DrawPanel(spriteBatch, listheight, _backdrop, backPos, defaultWidth, height, highLightColor);
 
-            float percentVis = (MAX_TRANSITION_OFFSET - x) / MAX_TRANSITION_OFFSET;
+            float percentVis = (MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET;
 
-            Vector2 LabelPos = new Vector2(Resolution.ScreenWidth / 2f + 40, (Resolution.ScreenHeight / 2f) - 34 + x * 0.5f);
+            Vector2 LabelPos = new Vector2(Resolution.ScreenWidth / 2f + 40, (Resolution.ScreenHeight / 2f) - 34 + transitionOffset * 0.5f);
 
-            var difficultyText = $"easy";
+            var difficultyText = "easy";
             difficultyText = GameDifficulty == GameDifficulty.Medium ? "medium" : difficultyText;
             difficultyText = GameDifficulty == GameDifficulty.Hard ? "hard" : difficultyText;
             int score = EasyBestScore;
@@ -360,11 +359,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             time = GameDifficulty == GameDifficulty.Hard ? HardBestTime : time;
 
             var bestTimeText = $"{((time / 60)).ToString("D2")}:{((time % 60)).ToString("D2")}";
-            var difficultyLabel = "Difficulty:";
-            list1.Add(new textStuff() { text = difficultyText, pos = LabelPos, color = listColor, shadow = listHighlightColor });
-            Vector2 shadowOffset = new Vector2(-spriteFont.MeasureString(difficultyLabel).X, -spriteFont.MeasureString(difficultyLabel).Y);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + shadowOffset, listColor * percentVis);
+            var label = "Difficulty:";
+            listItems.Add(new ListItem() { text = difficultyText, pos = LabelPos, color = listColor, shadow = listHighlightColor });
+            Vector2 shadowOffset = new Vector2(-spriteFont.MeasureString(label).X, -spriteFont.MeasureString(label).Y);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + shadowOffset, listColor * percentVis);
             LabelPos += new Vector2(0, listVertOffset);
 
             _scoreSeparator.Draw(spriteBatch, LabelPos + new Vector2(-40, -18), highLightColor, 0, new Vector2(_scoreSeparator.Texture.Width / 2f, _scoreSeparator.Texture.Height / 2f));
@@ -373,11 +372,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             float medalScale = 0.7f;
 
             LabelPos += new Vector2(0, listVertOffset);
-            difficultyLabel = "Mistakes:";
-            list1.Add(new textStuff() { text = $"{Mistakes}", pos = LabelPos, color = listColor, shadow = listHighlightColor });
-            shadowOffset = new Vector2(-spriteFont.MeasureString(difficultyLabel).X, -spriteFont.MeasureString(difficultyLabel).Y);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + shadowOffset, listColor * percentVis);
+            label = "Mistakes:";
+            listItems.Add(new ListItem() { text = $"{Mistakes}", pos = LabelPos, color = listColor, shadow = listHighlightColor });
+            shadowOffset = new Vector2(-spriteFont.MeasureString(label).X, -spriteFont.MeasureString(label).Y);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + shadowOffset, listColor * percentVis);
             LabelPos += new Vector2(0, listVertOffset);
 
             _scoreSeparator.Draw(spriteBatch, LabelPos + new Vector2(-40, -18), highLightColor, 0, new Vector2(_scoreSeparator.Texture.Width / 2f, _scoreSeparator.Texture.Height / 2f));
@@ -389,22 +388,22 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                             GetColorPercent(8),
                             0, new Vector2(_medalGold.Texture.Width / 2f, _medalGold.Texture.Height / 2f), medalScale, SpriteEffects.None, 0);
 
-                if (Options.Sound == true && _medal1SoundBool == false)
+                if (Options.Sound == true && _medal1SoundPlayed == false)
                 {
                     if (GetPercent(8) > 0)
                     {
                         _medalSound.Play();
-                        _medal1SoundBool = true;
+                        _medal1SoundPlayed = true;
                     }
                 }
             }
             LabelPos += new Vector2(0, listVertOffset);
-            difficultyLabel = "Score:";
+            label = "Score:";
 
-            list1.Add(new textStuff() { text = $"{Score}", pos = LabelPos, color = listColor, shadow = listHighlightColor });
-            shadowOffset = new Vector2(-spriteFont.MeasureString(difficultyLabel).X, -spriteFont.MeasureString(difficultyLabel).Y);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + shadowOffset, listColor * percentVis);
+            listItems.Add(new ListItem() { text = $"{Score}", pos = LabelPos, color = listColor, shadow = listHighlightColor });
+            shadowOffset = new Vector2(-spriteFont.MeasureString(label).X, -spriteFont.MeasureString(label).Y);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + shadowOffset, listColor * percentVis);
 
             LabelPos += new Vector2(0, listVertOffset);
 
@@ -417,37 +416,37 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                             GetColorPercent((9 - (missed1 ? 1 : 0))),
                             0, new Vector2(_medalGold.Texture.Width / 2f, _medalGold.Texture.Height / 2f), medalScale, SpriteEffects.None, 0);
 
-                if (Options.Sound == true && _medal2SoundBool == false)
+                if (Options.Sound == true && _medal2SoundPlayed == false)
                 {
                     if (GetPercent((9 - (missed1 ? 1 : 0))) > 0)
                     {
                         _medalSound.Play();
-                        _medal2SoundBool = true;
+                        _medal2SoundPlayed = true;
                     }
                 }
             }
 
             LabelPos += new Vector2(0, listVertOffset);
-            difficultyLabel = "Time:";
-            list1.Add(new textStuff() { text = $"{((Time / 60)).ToString("D2")}:{((Time % 60)).ToString("D2")}", pos = LabelPos, color = listColor, shadow = listHighlightColor });
-            shadowOffset = new Vector2(-spriteFont.MeasureString(difficultyLabel).X, -spriteFont.MeasureString(difficultyLabel).Y);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + shadowOffset, listColor * percentVis);
+            label = "Time:";
+            listItems.Add(new ListItem() { text = $"{((Time / 60)).ToString("D2")}:{((Time % 60)).ToString("D2")}", pos = LabelPos, color = listColor, shadow = listHighlightColor });
+            shadowOffset = new Vector2(-spriteFont.MeasureString(label).X, -spriteFont.MeasureString(label).Y);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + Vector2.One * 2 + shadowOffset, listHighlightColor * percentVis);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + shadowOffset, listColor * percentVis);
             LabelPos += new Vector2(0, listVertOffset);
 
             bool missed3 = Time != time;
             if (Time == time)
             {
-                spriteBatch.Draw(_medalGold, LabelPos + new Vector2(spriteFont.MeasureString($"{((Time / 60)).ToString("D2")}:{((Time % 60)).ToString("D2")}".ToString()).X + 20 - GetPercent((10 - (missed1 ? 1 : 0)) - (missed2 ? 1 : 0)) * 20, 0) + medalOffsetPos, null,
+                spriteBatch.Draw(_medalGold, LabelPos + new Vector2(spriteFont.MeasureString($"{((Time / 60)).ToString("D2")}:{((Time % 60)).ToString("D2")}").X + 20 - GetPercent((10 - (missed1 ? 1 : 0)) - (missed2 ? 1 : 0)) * 20, 0) + medalOffsetPos, null,
                             GetColorPercent((10 - (missed1 ? 1 : 0) - (missed2 ? 1 : 0))),
                             0, new Vector2(_medalGold.Texture.Width / 2f, _medalGold.Texture.Height / 2f), medalScale, SpriteEffects.None, 0);
 
-                if (Options.Sound == true && _medal3SoundBool == false)
+                if (Options.Sound == true && _medal3SoundPlayed == false)
                 {
                     if (GetPercent((10 - (missed1 ? 1 : 0)) - (missed2 ? 1 : 0)) > 0)
                     {
                         _medalSound.Play();
-                        _medal3SoundBool = true;
+                        _medal3SoundPlayed = true;
                     }
                 }
             }
@@ -457,16 +456,16 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             float defaultWidth2 = 400;
             float height2 = 50 + listVertOffset * 2;
             Vector2 backPos2 = new Vector2(Resolution.ScreenWidth / 2f - defaultWidth2 / 2f, LabelPos.Y - 42f + transitionOffset * 0.5f);
-            PanelDrawer.DrawPanel(spriteBatch, listVertOffset2, _backdrop2, backPos2, defaultWidth2, height2, highLightColor);
+            PanelDrawer.DrawPanel(spriteBatch, listVertOffset2, _innerBackdrop, backPos2, defaultWidth2, height2, highLightColor);
 
-            difficultyLabel = "Best Score:";
-            shadowOffset = new Vector2(10, -spriteFont.MeasureString(difficultyLabel).Y);
+            label = "Best Score:";
+            shadowOffset = new Vector2(10, -spriteFont.MeasureString(label).Y);
             spriteFont.DrawString(spriteBatch, bestScoreText, LabelPos + Vector2.One * 2 + shadowOffset, scoreHighLightColor * percentVis);
             spriteFont.DrawString(spriteBatch, bestScoreText, LabelPos + shadowOffset, scoreColor * percentVis);
 
-            shadowOffset = new Vector2(-spriteFont.MeasureString(difficultyLabel).X, -spriteFont.MeasureString(difficultyLabel).Y);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + Vector2.One * 2 + shadowOffset, scoreHighLightColor * percentVis);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + shadowOffset, scoreColor * percentVis);
+            shadowOffset = new Vector2(-spriteFont.MeasureString(label).X, -spriteFont.MeasureString(label).Y);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + Vector2.One * 2 + shadowOffset, scoreHighLightColor * percentVis);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + shadowOffset, scoreColor * percentVis);
 
             LabelPos += new Vector2(0, listVertOffset);
 
@@ -474,54 +473,54 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             LabelPos += new Vector2(0, listVertOffset);
 
-            difficultyLabel = "Best Time:";
-            shadowOffset = new Vector2(10, -spriteFont.MeasureString(difficultyLabel).Y);
+            label = "Best Time:";
+            shadowOffset = new Vector2(10, -spriteFont.MeasureString(label).Y);
             spriteFont.DrawString(spriteBatch, bestTimeText, LabelPos + Vector2.One * 2 + shadowOffset, scoreHighLightColor * percentVis);
             spriteFont.DrawString(spriteBatch, bestTimeText, LabelPos + shadowOffset, scoreColor * percentVis);
 
-            shadowOffset = new Vector2(-spriteFont.MeasureString(difficultyLabel).X, -spriteFont.MeasureString(difficultyLabel).Y);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + Vector2.One * 2 + shadowOffset, scoreHighLightColor * percentVis);
-            spriteFont.DrawString(spriteBatch, difficultyLabel, LabelPos + shadowOffset, scoreColor * percentVis);
+            shadowOffset = new Vector2(-spriteFont.MeasureString(label).X, -spriteFont.MeasureString(label).Y);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + Vector2.One * 2 + shadowOffset, scoreHighLightColor * percentVis);
+            spriteFont.DrawString(spriteBatch, label, LabelPos + shadowOffset, scoreColor * percentVis);
 
             int index = 0;
-            foreach (var item in list1)
+            foreach (var item in listItems)
             {
-                if (Options.Sound == true && _score1 == false)
+                if (Options.Sound == true && _score1SoundPlayed == false)
                 {
                     if (GetPercent(3) > 0)
                     {
                         _scoreSound.Play();
-                        _score1 = true;
+                        _score1SoundPlayed = true;
                     }
                 }
-                if (Options.Sound == true && _score2 == false)
+                if (Options.Sound == true && _score2SoundPlayed == false)
                 {
                     if (GetPercent(4) > 0)
                     {
                         _scoreSound.Play();
-                        _score2 = true;
+                        _score2SoundPlayed = true;
                     }
                 }
-                if (Options.Sound == true && _score3 == false)
+                if (Options.Sound == true && _score3SoundPlayed == false)
                 {
                     if (GetPercent(5) > 0)
                     {
                         _scoreSound.Play();
-                        _score3 = true;
+                        _score3SoundPlayed = true;
                     }
                 }
-                if (Options.Sound == true && _score4 == false)
+                if (Options.Sound == true && _score4SoundPlayed == false)
                 {
                     if (GetPercent(6) > 0)
                     {
                         _scoreSound.Play();
-                        _score4 = true;
+                        _score4SoundPlayed = true;
                     }
                 }
                 percentVis = GetPercent(index + 3);
                 float color_offset = GetPercent(index + 3) * 20;
                 index++;
-                shadowOffset = new Vector2(30 - color_offset, -spriteFont.MeasureString(difficultyLabel).Y);
+                shadowOffset = new Vector2(30 - color_offset, -spriteFont.MeasureString(label).Y);
                 spriteFont.DrawString(spriteBatch, item.text,
                     item.pos + Vector2.One * 2 + shadowOffset, item.shadow * percentVis);
                 spriteFont.DrawString(spriteBatch, item.text,
@@ -530,8 +529,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             Vector2 TopIconPos = new Vector2(Resolution.ScreenWidth / 2f, (Resolution.ScreenHeight / 2f) - 180 - 30 * Resolution.VerticalOffsetScale + 30 + transitionOffset * 0.5f);
 
-            Color highLightColor2 = Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);
-            _flagTexture.Draw(spriteBatch, TopIconPos + new Vector2(0, -135) + new Vector2(0, 40 - GetPercent(0) * 40), highLightColor2, 0,
+            _flagTexture.Draw(spriteBatch, TopIconPos + new Vector2(0, -135) + new Vector2(0, 40 - GetPercent(0) * 40), highLightColor, 0,
                 new Vector2(_flagTexture.Texture.Width / 2f, _flagTexture.Texture.Height / 2f));
 
             int effectXOffset = -130;
@@ -551,7 +549,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             _starSmallTexture.Draw(spriteBatch, TopIconPos + new Vector2(-effectXOffset2, effectYOffset2) + new Vector2(-(20 - GetPercent(2) * 20), 20 - GetPercent(2) * 20), GetColorPercent(2),
             -rotation2 - 0.3f + 0.3f * GetPercent(2), new Vector2(_starSmallTexture.Texture.Width / 2f, _starSmallTexture.Texture.Height / 2f));
 
-            _bannerTexture.Draw(spriteBatch, TopIconPos, highLightColor2, 0,
+            _bannerTexture.Draw(spriteBatch, TopIconPos, highLightColor, 0,
                 new Vector2(_bannerTexture.Texture.Width / 2f, _bannerTexture.Texture.Height / 2f));
 
             float buttonOffset = GetTransitionOffset(11 - (missed1 ? 1 : 0) - (missed2 ? 1 : 0) - (missed3 ? 1 : 0));
@@ -559,20 +557,20 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             buttonsVisible = (GetPercent(11 - (missed1 ? 1 : 0) - (missed2 ? 1 : 0) - (missed3 ? 1 : 0)) == 1);
 
-            _replaceButton.VerticalOffsetTransition = buttonOffset * 0.5f;
+            _replayButton.VerticalOffsetTransition = buttonOffset * 0.5f;
             _historyButton.VerticalOffsetTransition = buttonOffset * 0.5f;
             _homeButton.VerticalOffsetTransition = buttonOffset * 0.5f;
 
-            _replaceButton.Draw(spriteBatch, buttonColor);
+            _replayButton.Draw(spriteBatch, buttonColor);
             _historyButton.Draw(spriteBatch, buttonColor);
             _homeButton.Draw(spriteBatch, buttonColor);
 
             float percentTextVis = (MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET;
 
-            difficultyLabel = _text;
-            shadowOffset = new Vector2((-spriteFont2.MeasureString(difficultyLabel).X / 2) + 5, -spriteFont2.MeasureString(difficultyLabel).Y + 13);
-            spriteFont2.DrawString(spriteBatch, difficultyLabel, TopIconPos + Vector2.One * 2 + shadowOffset, TextColorShadow * percentTextVis);
-            spriteFont2.DrawString(spriteBatch, difficultyLabel, TopIconPos + shadowOffset, TextColor * percentTextVis);
+            label = _text;
+            shadowOffset = new Vector2((-bannerFont.MeasureString(label).X / 2) + 5, -bannerFont.MeasureString(label).Y + 13);
+            bannerFont.DrawString(spriteBatch, label, TopIconPos + Vector2.One * 2 + shadowOffset, TextColorShadow * percentTextVis);
+            bannerFont.DrawString(spriteBatch, label, TopIconPos + shadowOffset, TextColor * percentTextVis);
 
             base.Draw(gameTime);
         }
