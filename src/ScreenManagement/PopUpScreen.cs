@@ -19,7 +19,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         private Texture2D2 _backdrop;
         private Texture2D _transitionOverlay;
         private float transitionOffset;
-        private float transitionOffset2;
+        private float buttonsTransitionOffset;
         private float MAX_TRANSITION_OFFSET = 20;
         private readonly InputHandler _ih;
         private readonly List<string> _messages;
@@ -34,7 +34,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         public PopUpScreen(Game game, SpriteBatch spriteBatch, List<string> messages) : base(game, spriteBatch)
         {
             this.transitionOffset = MAX_TRANSITION_OFFSET;
-            this.transitionOffset2 = transitionOffset;
+            this.buttonsTransitionOffset = transitionOffset;
 
             int offsetMessage = 65;
             int vertical = 145 - allOffset;
@@ -102,7 +102,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             }
 
             this.transitionOffset = MAX_TRANSITION_OFFSET;
-            this.transitionOffset2 = MAX_TRANSITION_OFFSET;
+            this.buttonsTransitionOffset = MAX_TRANSITION_OFFSET;
 
             base.Show();
         }
@@ -115,7 +115,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             transitionOffset = Math.Max(transitionOffset - 6 * timeDelta * (transitionOffset / MAX_TRANSITION_OFFSET), 0);
             if (transitionOffset <= 1)
             {
-                transitionOffset2 = Math.Max(transitionOffset2 - 6 * timeDelta * (transitionOffset2 / MAX_TRANSITION_OFFSET), 0);
+                buttonsTransitionOffset = Math.Max(buttonsTransitionOffset - 6 * timeDelta * (buttonsTransitionOffset / MAX_TRANSITION_OFFSET), 0);
             }
 
             _yesButton.Update(gameTime);
@@ -126,7 +126,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         public override void Draw(GameTime gameTime)
         {
             Color transitionColor = Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);
-            Color transitionColor2 = Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset2) / MAX_TRANSITION_OFFSET);
+            Color buttonsTransitionColor = Color.White * ((MAX_TRANSITION_OFFSET - buttonsTransitionOffset) / MAX_TRANSITION_OFFSET);
 
             spriteBatch.Draw(_transitionOverlay, new Vector2(0, 0), new Rectangle(0, 0, 1, 1), transitionColor, 0, Vector2.Zero, new Vector2(Resolution.ScreenWidth, Resolution.ScreenHeight) + Vector2.One, SpriteEffects.None, 0);
 
@@ -148,17 +148,17 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             PanelDrawer.DrawPanel(spriteBatch, lineSpacing, _backdrop, position, width, height, transitionColor);
 
-            _yesButton.VerticalOffsetTransition = transitionOffset2 * .5f;
-            _noButton.VerticalOffsetTransition = transitionOffset2 * .5f;
+            _yesButton.VerticalOffsetTransition = buttonsTransitionOffset * .5f;
+            _noButton.VerticalOffsetTransition = buttonsTransitionOffset * .5f;
 
-            _yesButton.Draw(spriteBatch, transitionColor2);
-            _noButton.Draw(spriteBatch, transitionColor2);
+            _yesButton.Draw(spriteBatch, buttonsTransitionColor);
+            _noButton.Draw(spriteBatch, buttonsTransitionColor);
 
-            DrawText2(spriteBatch);
+            DrawText(spriteBatch);
             base.Draw(gameTime);
         }
 
-        private void DrawText2(SpriteBatch spriteBatch)
+        private void DrawText(SpriteBatch spriteBatch)
         {
             var lineHeight = 40;
             Color color = new Color(96, 96, 96) * ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);

@@ -10,8 +10,8 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 {
     public class TutePopUpScreen : GameScreen
     {
-        private readonly MenuIconButton _yesButton;
-        private readonly MenuIconButton _noButton;
+        private readonly MenuIconButton _nextButton;
+        private readonly MenuIconButton _prevButton;
         private readonly MenuIconButton _exitButton;
         private Texture2D2 _backdrop;
         private Texture2D _transitionOverlay;
@@ -20,7 +20,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         public event InputEvent OnDoneClick = delegate { };
         public event InputEvent OnNoClick = delegate { };
         private float transitionOffset;
-        private float transitionOffset2;
+        private float pageTransitionOffset;
         private readonly InputHandler _ih;
         private Texture2D2 _cursor;
         private float MAX_TRANSITION_OFFSET = 20;
@@ -112,9 +112,9 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         };
         private List<List<string>> allMessagePrompts = new List<List<string>>();
 
-        private float initial;
+        private float buttonsInitialX;
         private float initialY;
-        private float separator;
+        private float buttonsPadding;
 
         private SpriteFontWithLetterSpacing spriteFont;
         private SpriteFontWithLetterSpacing spriteFont2;
@@ -137,7 +137,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         public TutePopUpScreen(Game game, SpriteBatch spriteBatch) : base(game, spriteBatch)
         {
             transitionOffset = MAX_TRANSITION_OFFSET;
-            transitionOffset2 = transitionOffset;
+            pageTransitionOffset = transitionOffset;
 
             allMessagePrompts.Add(messages);
             allMessagePrompts.Add(messages2);
@@ -153,18 +153,18 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             _tilePlusGap = 70;
             _tilePlusGapStart = -(int)((-180 * Resolution.VerticalOffsetScale - (_tilePlusGap * 3) / 2f * Resolution.VerticalOffsetScale) +
                                        (_tilePlusGap * 3) / 2f);
-            var _rightPanelPos = new Vector2(Resolution.ScreenWidth / 2f - Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
+            var panelButtonPos = new Vector2(Resolution.ScreenWidth / 2f - Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
                 Resolution.ScreenHeight - _tilePlusGapStart);
-            _panelButton = new TileActionButton(_rightPanelPos + new Vector2(0, 0), 1, 1, false);
-            _rightPanelPos = new Vector2(Resolution.ScreenWidth / 2f + Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
+            _panelButton = new TileActionButton(panelButtonPos + new Vector2(0, 0), 1, 1, false);
+            panelButtonPos = new Vector2(Resolution.ScreenWidth / 2f + Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
                 Resolution.ScreenHeight - _tilePlusGapStart);
-            _panelButtonDraw = new TileActionButton(_rightPanelPos + new Vector2(0, 0), 1, 1, true);
+            _panelButtonDraw = new TileActionButton(panelButtonPos + new Vector2(0, 0), 1, 1, true);
 
-            initial = Resolution.ScreenWidth / 2f - 231.5f;
+            buttonsInitialX = Resolution.ScreenWidth / 2f - 231.5f;
             initialY = Resolution.ScreenHeight / 2f - 366f + 150f - 150f * Resolution.VerticalOffsetScale;
-            separator = 5.78f;
+            buttonsPadding = 5.78f;
 
-            _buttonHint = new MenuIconButton(game, new Vector2(initial + 94 + separator * 2, initialY),
+            _buttonHint = new MenuIconButton(game, new Vector2(buttonsInitialX + 94 + buttonsPadding * 2, initialY),
                 "hint3", 1f, "tile", "tile_pressed", "Audio/bong_001_s");
 
             N = 9;
@@ -229,8 +229,8 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             var offset = 180;
             var yOffset = Resolution.ScreenHeight + 10 - 40 * Resolution.VerticalOffsetScale - 60 * Resolution.VerticalOffsetScale + 60;
 
-            _yesButton = new MenuIconButton(game, new Vector2(Resolution.ScreenWidth / 2f + offset, yOffset), "soundOn", 0f, "button_next", "button_next", SoundPaths.ButtonTutorialNextPrev);
-            _yesButton.OnAction += () =>
+            _nextButton = new MenuIconButton(game, new Vector2(Resolution.ScreenWidth / 2f + offset, yOffset), "soundOn", 0f, "button_next", "button_next", SoundPaths.ButtonTutorialNextPrev);
+            _nextButton.OnAction += () =>
             {
                 if (!Visible || !(Math.Abs(transitionOffset) < MAX_TRANSITION_OFFSET * 0.1f)) return;
                 _messagesIndex++;
@@ -298,9 +298,9 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 ResetTransition();
             };
 
-            _noButton = new MenuIconButton(game, new Vector2(Resolution.ScreenWidth / 2f - offset, yOffset), "soundOn", 0f, "button_prev", "button_prev",
+            _prevButton = new MenuIconButton(game, new Vector2(Resolution.ScreenWidth / 2f - offset, yOffset), "soundOn", 0f, "button_prev", "button_prev",
                 SoundPaths.ButtonTutorialNextPrev);
-            _noButton.OnAction += () =>
+            _prevButton.OnAction += () =>
             {
                 if (!Visible || !(Math.Abs(transitionOffset) < MAX_TRANSITION_OFFSET * 0.1f)) return;
                 _messagesIndex--;
@@ -358,11 +358,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
         public void LoadContent(ContentManager content)
         {
-            var collectionContent = new ContentManager2(content);
-            _backdrop = collectionContent.Load<Texture2D2>("Assets/sudoku/panel_dark");
+            var contentManager = new ContentManager2(content);
+            _backdrop = contentManager.Load<Texture2D2>("Assets/sudoku/panel_dark");
             _transitionOverlay = content.Load<Texture2D>("Assets/pixel8-black");
-            _yesButton.LoadContent(content);
-            _noButton.LoadContent(content);
+            _nextButton.LoadContent(content);
+            _prevButton.LoadContent(content);
             _exitButton.LoadContent(content);
             spriteFont = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 45, 400, 0.85f);
             spriteFont.LoadContent(content);
@@ -381,12 +381,12 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 }
             }
 
-            foreach (var game in _boardList)
+            foreach (var tile in _boardList)
             {
-                game.LoadContent(content);
+                tile.LoadContent(content);
             }
 
-            _cursor = collectionContent.Load<Texture2D2>("Assets/sudoku/cursor");
+            _cursor = contentManager.Load<Texture2D2>("Assets/sudoku/cursor");
 
             var assets1 = new List<DrawAsset>
             {
@@ -417,7 +417,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 new DrawAsset()
                 {
                     texture = _cursor,
-                    position = new Vector2((float)(-_tileGap * (N - 1)) / 2f - _squareGap,
+                    position = new Vector2((-_tileGap * (N - 1)) / 2f - _squareGap,
                         110f * Resolution.VerticalOffsetScale +
                         (_tileGap * (N - 1)) / 2f * Resolution.VerticalOffsetScale -
                         (_tileGap * (N - 1)) / 2f) + new Vector2(_tileGap * x1 + (x1 - x1 % 3) / 3 * _squareGap,
@@ -432,7 +432,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 new DrawAsset()
                 {
                     texture = _cursor,
-                    position = new Vector2((float)(-_tileGap * (N - 1)) / 2f - _squareGap,
+                    position = new Vector2((-_tileGap * (N - 1)) / 2f - _squareGap,
                                    110f * Resolution.VerticalOffsetScale +
                                    (_tileGap * (N - 1)) / 2f * Resolution.VerticalOffsetScale -
                                    (_tileGap * (N - 1)) / 2f) + new Vector2(_tileGap * x1 + (x1 - x1 % 3) / 3 * _squareGap,
@@ -442,7 +442,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             x1 = 2;
             y = 0;
-            var asset5 = new List<DrawAsset>()
+            var assets5 = new List<DrawAsset>()
             {
                 new DrawAsset()
                 {
@@ -461,7 +461,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 new DrawAsset()
                 {
                     texture = _cursor,
-                    position = new Vector2((float)(-_tileGap * (N - 1)) / 2f - _squareGap,
+                    position = new Vector2((-_tileGap * (N - 1)) / 2f - _squareGap,
                                    110f * Resolution.VerticalOffsetScale +
                                    (_tileGap * (N - 1)) / 2f * Resolution.VerticalOffsetScale -
                                    (_tileGap * (N - 1)) / 2f) + new Vector2(_tileGap * x1 + (x1 - x1 % 3) / 3 * _squareGap,
@@ -469,15 +469,15 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 }
             };
 
-            var asset6new = new List<DrawAsset>();
+            var noAssets = new List<DrawAsset>();
             var x3 = -231.5f;
 
-            var asset1 = new List<DrawAsset>()
+            var assets8 = new List<DrawAsset>()
             {
                 new DrawAsset()
                 {
                     texture = _cursor,
-                    position = new Vector2(x3 + 94 + separator * 2, initialY) + Vector2.One * 25
+                    position = new Vector2(x3 + 94 + buttonsPadding * 2, initialY) + Vector2.One * 25
                 }
             };
 
@@ -485,12 +485,12 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             allAssets.Add(assets2);
             allAssets.Add(assets3);
             allAssets.Add(assets4);
-            allAssets.Add(asset5);
-            allAssets.Add(asset6new);
-            allAssets.Add(asset6new);
-            allAssets.Add(asset1);
-            allAssets.Add(asset6new);
-            allAssets.Add(asset6new);
+            allAssets.Add(assets5);
+            allAssets.Add(noAssets);
+            allAssets.Add(noAssets);
+            allAssets.Add(assets8);
+            allAssets.Add(noAssets);
+            allAssets.Add(noAssets);
 
         }
 
@@ -499,25 +499,25 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             _tilePlusGap = 70;
             _tilePlusGapStart = -(int)((-180 * Resolution.VerticalOffsetScale - (_tilePlusGap * 3) / 2f * Resolution.VerticalOffsetScale) +
                                        (_tilePlusGap * 3) / 2f);
-            var _rightPanelPos = new Vector2(Resolution.ScreenWidth / 2f - Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
+            var panelButtonPos = new Vector2(Resolution.ScreenWidth / 2f - Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
                 Resolution.ScreenHeight - _tilePlusGapStart);
-            _panelButton.UpdatePos(_rightPanelPos + new Vector2(0, 0));
-            _rightPanelPos = new Vector2(Resolution.ScreenWidth / 2f + Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
+            _panelButton.UpdatePos(panelButtonPos + new Vector2(0, 0));
+            panelButtonPos = new Vector2(Resolution.ScreenWidth / 2f + Resolution.VirtualWidth / 4f - (_tilePlusGap * 2) / 2f,
                 Resolution.ScreenHeight - _tilePlusGapStart);
-            _panelButtonDraw.UpdatePos(_rightPanelPos + new Vector2(0, 0));
+            _panelButtonDraw.UpdatePos(panelButtonPos + new Vector2(0, 0));
 
-            initial = Resolution.ScreenWidth / 2f - 231.5f;
+            buttonsInitialX = Resolution.ScreenWidth / 2f - 231.5f;
             initialY = Resolution.ScreenHeight / 2f - 366f + 150f - 150f * Resolution.VerticalOffsetScale;
-            separator = 5.78f;
+            buttonsPadding = 5.78f;
 
-            _buttonHint.UpdatePos( new Vector2(initial + 94 + separator * 2, initialY));
+            _buttonHint.UpdatePos( new Vector2(buttonsInitialX + 94 + buttonsPadding * 2, initialY));
 
             var offset = 180;
             var yOffset = Resolution.ScreenHeight + 10 - 40 * Resolution.VerticalOffsetScale - 60 * Resolution.VerticalOffsetScale + 60;
 
 
-            _yesButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f + offset, yOffset));
-            _noButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f - offset, yOffset));
+            _nextButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f + offset, yOffset));
+            _prevButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f - offset, yOffset));
             _exitButton.UpdatePos(new Vector2(Resolution.ScreenWidth / 2f + 235, 30 + 90 * Resolution.VerticalOffsetScale - 90));
 
             N = 9;
@@ -571,7 +571,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         {
             UpdatePos();
             transitionOffset = MAX_TRANSITION_OFFSET;
-            transitionOffset2 = MAX_TRANSITION_OFFSET;
+            pageTransitionOffset = MAX_TRANSITION_OFFSET;
             _messagesIndex = 0;
             base.Show();
         }
@@ -579,7 +579,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         public void ResetTransition()
         {
 
-            transitionOffset2 = MAX_TRANSITION_OFFSET;
+            pageTransitionOffset = MAX_TRANSITION_OFFSET;
         }
         public override void Update(GameTime gameTime)
         {
@@ -589,12 +589,12 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             transitionOffset = Math.Max(transitionOffset - (6 * deltaSeconds) * (transitionOffset / MAX_TRANSITION_OFFSET), 0);
             if (transitionOffset <= 1)
             {
-                transitionOffset2 = Math.Max(transitionOffset2 - (6 * deltaSeconds) * (transitionOffset2 / MAX_TRANSITION_OFFSET), 0);
+                pageTransitionOffset = Math.Max(pageTransitionOffset - (6 * deltaSeconds) * (pageTransitionOffset / MAX_TRANSITION_OFFSET), 0);
             }
-            _yesButton.Update(gameTime);
+            _nextButton.Update(gameTime);
             _exitButton.Update(gameTime);
 
-            if(_messagesIndex != 0) _noButton.Update(gameTime);
+            if(_messagesIndex != 0) _prevButton.Update(gameTime);
 
             if (_messagesIndex == 0 || _messagesIndex == 4) _panelButton.Update(gameTime);
             if (_messagesIndex == 1 || _messagesIndex == 4) _panelButtonDraw.Update(gameTime);
@@ -614,9 +614,9 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             if (_messagesIndex == 6)
             {
-                foreach (var game in _boardList)
+                foreach (var tile in _boardList)
                 {
-                    game.Update(gameTime);
+                    tile.Update(gameTime);
                 }
             }
 
@@ -625,22 +625,22 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
         public override void Draw(GameTime gameTime)
         {
             var transitionColor = Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset) / MAX_TRANSITION_OFFSET);
-            var transitionColor2 = Color.White * ((MAX_TRANSITION_OFFSET - transitionOffset2) / MAX_TRANSITION_OFFSET);
+            var pageTransitionColor = Color.White * ((MAX_TRANSITION_OFFSET - pageTransitionOffset) / MAX_TRANSITION_OFFSET);
 
             spriteBatch.Draw(_transitionOverlay, new Vector2(0, 0), new Rectangle(0, 0, 1, 1), transitionColor * 0.75f, 0f,
                             Vector2.Zero,
                             new Vector2(Resolution.ScreenWidth, Resolution.ScreenHeight) + Vector2.One, SpriteEffects.None, 0);
 
-            _yesButton.VerticalOffsetTransition = transitionOffset * 0.5f;
-            _noButton.VerticalOffsetTransition = transitionOffset * 0.5f;
+            _nextButton.VerticalOffsetTransition = transitionOffset * 0.5f;
+            _prevButton.VerticalOffsetTransition = transitionOffset * 0.5f;
             _exitButton.VerticalOffsetTransition = transitionOffset * 0.5f;
 
-            _yesButton.Draw(spriteBatch, transitionColor2);
-            _exitButton.Draw(spriteBatch, transitionColor2);
+            _nextButton.Draw(spriteBatch, pageTransitionColor);
+            _exitButton.Draw(spriteBatch, pageTransitionColor);
 
-            if (_messagesIndex != 0) _noButton.Draw(spriteBatch, transitionColor2);
-            var textPos = new Vector2(Resolution.ScreenWidth / 2f + 5, Resolution.ScreenHeight / 2f - allOffset + transitionOffset2 * 0.5f);
-            DrawText2(spriteBatch, textPos, allMessagePrompts[_messagesIndex], transitionColor2);
+            if (_messagesIndex != 0) _prevButton.Draw(spriteBatch, pageTransitionColor);
+            var textPos = new Vector2(Resolution.ScreenWidth / 2f + 5, Resolution.ScreenHeight / 2f - allOffset + pageTransitionOffset * 0.5f);
+            DrawText(spriteBatch, textPos, allMessagePrompts[_messagesIndex], pageTransitionColor);
 
             if (_messagesIndex == 0 || _messagesIndex == 4) _panelButton.Draw(spriteBatch, transitionColor);
             if (_messagesIndex == 1 || _messagesIndex == 4) _panelButtonDraw.Draw(spriteBatch, transitionColor);
@@ -661,9 +661,9 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             if (_messagesIndex == 6)
             {
-                foreach (var game in _boardList)
+                foreach (var tile in _boardList)
                 {
-                    game.Draw(spriteBatch, transitionColor);
+                    tile.Draw(spriteBatch, transitionColor);
                 }
             }
 
@@ -688,37 +688,37 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             base.Draw(gameTime);
         }
 
-        private void DrawText2(SpriteBatch spriteBatch, Vector2 textPos, List<string> messages, Color color)
+        private void DrawText(SpriteBatch spriteBatch, Vector2 textPos, List<string> messages, Color color)
         {
             var offset = 40;
-            Color col = new Color(233, 224, 199) * ((MAX_TRANSITION_OFFSET - transitionOffset2) / MAX_TRANSITION_OFFSET);
-            var N = 70;
+            Color col = new Color(233, 224, 199) * ((MAX_TRANSITION_OFFSET - pageTransitionOffset) / MAX_TRANSITION_OFFSET);
+            var panelSliceSize = 70;
             var longestString = "";
-            foreach (var game in messages)
+            foreach (var line in messages)
             {
-                if (game.Length > longestString.Length)
+                if (line.Length > longestString.Length)
                 {
-                    longestString = game;
+                    longestString = line;
                 }
             }
 
             var width = spriteFont2.MeasureString(longestString).X + 40;
             var height = offset * (messages.Count + 1);
 
-            int index = 0;
+            int panelShiftX = 0;
 
-            if (_messagesIndex == 6) index = 65;
+            if (_messagesIndex == 6) panelShiftX = 65;
 
             textPos = new Vector2(textPos.X, textPos.Y - height / 2f);
-            var textPos2 = new Vector2(Resolution.ScreenWidth / 2f - width / 2f + index, textPos.Y);
-            PanelDrawer.DrawPanel(spriteBatch, N, _backdrop, textPos2, width, height, color);
+            var panelPos = new Vector2(Resolution.ScreenWidth / 2f - width / 2f + panelShiftX, textPos.Y);
+            PanelDrawer.DrawPanel(spriteBatch, panelSliceSize, _backdrop, panelPos, width, height, color);
 
             var j = 0;
-            foreach (var game in messages)
+            foreach (var line in messages)
             {
-                var v = new Vector2(-spriteFont2.MeasureString(game).X / 2f, -spriteFont2.MeasureString(game).Y / 2f + (offset * j));
-                spriteFont2.DrawString(spriteBatch, game,
-                    textPos + v + new Vector2(index, offset),
+                var v = new Vector2(-spriteFont2.MeasureString(line).X / 2f, -spriteFont2.MeasureString(line).Y / 2f + (offset * j));
+                spriteFont2.DrawString(spriteBatch, line,
+                    textPos + v + new Vector2(panelShiftX, offset),
                     col, 0f, new Vector2(0, 0), 1f,
                     SpriteEffects.None, depth: 0);
                 j++;
