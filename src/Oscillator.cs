@@ -21,7 +21,7 @@ namespace DrareVik.Sudoku.Shared
         }
 
 
-        public float GetOscillation2(float amplitude)
+        public float GetCosOscillation(float amplitude)
         {
             return (float)(amplitude * Math.Cos(_frequency * _incrementor));
         }

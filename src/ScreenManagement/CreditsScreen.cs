@@ -11,7 +11,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
         public event InputEvent OnBackClick = delegate {};
         #region Resources
         private SpriteFontWithLetterSpacing font;
-        private SpriteFontWithLetterSpacing spriteFont16;
+        private SpriteFontWithLetterSpacing versionFont;
         private SpriteFontWithLetterSpacing spriteFont20;
         private SpriteFontWithLetterSpacing spriteFont32;
 
@@ -31,8 +31,8 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
             font = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 62, 400, 1f);
             font.LoadContent(content);
 
-            spriteFont16 = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 20, 400, .8f);
-            spriteFont16.LoadContent(content);
+            versionFont = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 20, 400, .8f);
+            versionFont.LoadContent(content);
 
             spriteFont20 = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 20, 400, .87f);
             spriteFont20.LoadContent(content);
@@ -125,8 +125,8 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
             DrawShadowedString(spriteFont20, demoString, creditPos, color1, fontScale);
 
             demoString = Options.Version;
-            creditPos = new Vector2(Resolution.ScreenWidth - spriteFont16.MeasureString(demoString).X - 10, Resolution.ScreenHeight - spriteFont16.MeasureString(demoString).Y * 1.5f - 5);
-            spriteFont16.DrawString(spriteBatch, demoString, creditPos, color1, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
+            creditPos = new Vector2(Resolution.ScreenWidth - versionFont.MeasureString(demoString).X - 10, Resolution.ScreenHeight - versionFont.MeasureString(demoString).Y * 1.5f - 5);
+            versionFont.DrawString(spriteBatch, demoString, creditPos, color1, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
         }
 
         private void DrawShadowedString(SpriteFont2 font, string value, Vector2 position, Color color, float scale = 1) {

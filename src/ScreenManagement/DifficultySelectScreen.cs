@@ -19,7 +19,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 		private readonly MenuTextButton _buttonHard;
 		private readonly MenuTextButton _buttonResume;
 		private readonly MenuTextButton _buttonBack;
-		private readonly MenuTextButton _buttonBack2;
+		private readonly MenuTextButton _buttonBackWithoutResume;
 		private Texture2D2 _medalBronze;
 		private Texture2D2 _medalSilver;
 		private Texture2D2 _medalGold;
@@ -78,7 +78,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 					startingPoint2 + spacing
 					),
 				"back", 1f, SoundPaths.ButtonBack);
-			_buttonBack2 = new MenuTextButton(
+			_buttonBackWithoutResume = new MenuTextButton(
 				game,
 				new Vector2(
 					Resolution.ScreenWidth / 2f,
@@ -118,7 +118,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
 				OnBackClick();
 			};
-			_buttonBack2.OnAction += () =>
+			_buttonBackWithoutResume.OnAction += () =>
 			{
 				if (!Visible) return;
 
@@ -135,13 +135,13 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 			_buttonHard.LoadContent(content);
 			_buttonResume.LoadContent(content);
 			_buttonBack.LoadContent(content);
-			_buttonBack2.LoadContent(content);
+			_buttonBackWithoutResume.LoadContent(content);
 
 			ContentManager2 contentman = new ContentManager2(content);
 			_medalBronze = contentman.Load<Texture2D2>("Assets/sudoku/medal_bronze");
 			_medalSilver = contentman.Load<Texture2D2>("Assets/sudoku/medal_silver");
 			_medalGold = contentman.Load<Texture2D2>("Assets/sudoku/medal_gold");
-			font = new SpriteFontWithLetterSpacing("Kenney Future Narrow", (int)(62f), 400, 1f);
+			font = new SpriteFontWithLetterSpacing("Kenney Future Narrow", 62, 400, 1f);
 			font.LoadContent(content);
 		}
 
@@ -169,7 +169,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 					Resolution.ScreenWidth / 2f,
 					startingPoint2 + spacing
 					));
-			_buttonBack2.UpdatePos(new Vector2(
+			_buttonBackWithoutResume.UpdatePos(new Vector2(
 					Resolution.ScreenWidth / 2f,
 					startingPoint2
 					));
@@ -254,7 +254,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 			}
 			else
 			{
-				_buttonBack2.Update(gameTime);
+				_buttonBackWithoutResume.Update(gameTime);
 			}
 
 			base.Update(gameTime);
@@ -343,7 +343,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 			}
 			else
 			{
-				_buttonBack2.Draw(spriteBatch, Color.White);
+				_buttonBackWithoutResume.Draw(spriteBatch, Color.White);
 			}
 
 			float Y = Resolution.ScreenHeight / 2f - 175;

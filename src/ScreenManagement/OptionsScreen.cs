@@ -275,7 +275,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             }
 
             DrawTitle();
-            DrawCredits();
+            DrawLabels();
 
             base.Draw(gameTime);
         }
@@ -295,7 +295,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
             font.DrawString(spriteBatch, message, position, outlineColor);
         }
 
-        private void DrawCredits()
+        private void DrawLabels()
         {
             var color = new Color(109, 84, 58);
             int offsetX = 60;
@@ -305,16 +305,15 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
                 position.Y += buttonSeparator / 2;
             }
 
-            int h = 75;
             string item = "Glow  Color";
             Vector2 itemOffset = new Vector2(-spriteFont.MeasureString(item).X, -spriteFont.MeasureString(item).Y);
             spriteFont.DrawString(spriteBatch, item, position + itemOffset, color);
-            position += new Vector2(0, h);
+            position += new Vector2(0, buttonSeparator);
 
             item = "Animation";
             itemOffset = new Vector2(-spriteFont.MeasureString(item).X, -spriteFont.MeasureString(item).Y);
             spriteFont.DrawString(spriteBatch, item, position + itemOffset, color);
-            position += new Vector2(0, h);
+            position += new Vector2(0, buttonSeparator);
 
             item = "Sound";
             itemOffset = new Vector2(-spriteFont.MeasureString(item).X, -spriteFont.MeasureString(item).Y);
@@ -322,7 +321,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 
             if (!Options.IsMobile)
             {
-                position += new Vector2(0, h);
+                position += new Vector2(0, buttonSeparator);
 
                 item = "Fullscreen";
                 itemOffset = new Vector2(-spriteFont.MeasureString(item).X, -spriteFont.MeasureString(item).Y);

@@ -110,7 +110,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
 
       _button.Draw (spriteBatch, Color.White);
       DrawTitle ();
-      DrawCredits ();
+      DrawScores ();
       base.Draw (gameTime);
     }
 
@@ -128,7 +128,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
       font.DrawString (spriteBatch, str, pos, color, 0, new Vector2 (0, 0), 1, SpriteEffects.None, 0);
     }
 
-    void DrawCredits () {
+    void DrawScores () {
       var centerY = Resolution.ScreenHeight / 2 - 125;
       var color = new Color (109, 84, 58);
 

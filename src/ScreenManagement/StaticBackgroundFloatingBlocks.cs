@@ -10,14 +10,14 @@ using Microsoft.Xna.Framework.Media;
 namespace DrareVik.Sudoku.Shared.ScreenManagement {
     public class FloatingBlockTexture {
         private Vector2 _pos;
-        private Texture2D2 _temp;
+        private Texture2D2 _texture;
         private float _rot;
         private float _rotDir;
         private Random _rand;
         private readonly float _initialRotationDegree;
         private float _scale = 1f;
         private readonly string _tileValue;
-        private Oscillator _rand2;
+        private Oscillator _oscillator;
         private bool _odd;
         public FloatingBlockTexture(Vector2 pos, Random rand, float initialRotationDegree, int tileValue) {
             this._rand = rand;
@@ -26,14 +26,14 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
             _pos = pos;
             _rot = 1f;
             _rotDir = (float)Math.Round(_rand.NextDouble()) * 2 - 1;
-            _rand2 = new Oscillator(1.5f);
+            _oscillator = new Oscillator(1.5f);
             _odd = (_rand.NextDouble() > 0.5f);
         }
 
 
         public void LoadContent(ContentManager content) {
             ContentManager2 cm = new ContentManager2(content);
-            _temp = cm.Load<Texture2D2>("Assets/sudoku/largePanel" + _tileValue);
+            _texture = cm.Load<Texture2D2>("Assets/sudoku/largePanel" + _tileValue);
         }
 
         public void SetPos(Vector2 pos) {
@@ -41,25 +41,25 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
         }
 
         public void Update(GameTime gameTime) {
-            _rand2.Update(gameTime);
+            _oscillator.Update(gameTime);
             if (_odd)
-                _rot = _rand2.GetOscillation(0.08f) * _rotDir + MathHelper.ToRadians(_initialRotationDegree);
+                _rot = _oscillator.GetOscillation(0.08f) * _rotDir + MathHelper.ToRadians(_initialRotationDegree);
             else
-                _rot = _rand2.GetOscillation2(0.08f) * _rotDir + MathHelper.ToRadians(_initialRotationDegree);
+                _rot = _oscillator.GetCosOscillation(0.08f) * _rotDir + MathHelper.ToRadians(_initialRotationDegree);
         }
 
         public void Draw(SpriteBatch spriteBatch) {
-            spriteBatch.Draw(this._temp, _pos, null, Color.White, _rot, new Vector2(_temp.Texture.Width / 2f, _temp.Texture.Height / 2f), _scale, SpriteEffects.None, 0);
+            spriteBatch.Draw(this._texture, _pos, null, Color.White, _rot, new Vector2(_texture.Texture.Width / 2f, _texture.Texture.Height / 2f), _scale, SpriteEffects.None, 0);
         }
     }
 
     public static class StaticBackgroundFloatingBlocks {
         static readonly float _totalObjects = 15f;
         static Random _rand = new Random();
-        private static System.Collections.Generic.List<FloatingBlockTexture> _objs;
+        private static List<FloatingBlockTexture> _objs;
 
         public static void LoadContent(ContentManager content, int textureGroup = 1) {
-            _objs = new System.Collections.Generic.List<FloatingBlockTexture>();
+            _objs = new List<FloatingBlockTexture>();
             AddBlock(new Vector2(42, 180 * Resolution.VerticalOffsetScale), -344, content, 1);
             AddBlock(new Vector2(190 * Resolution.HorizontalOffsetScale, 13 * Resolution.VerticalOffsetScale), -45, content, 9);
             AddBlock(new Vector2(Resolution.ScreenWidth - 70 * Resolution.HorizontalOffsetScale, 32 * Resolution.VerticalOffsetScale), -25, content, 3);
@@ -87,14 +87,14 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
             _objs[6].SetPos(new Vector2(40, Resolution.ScreenHeight - 128 * Resolution.VerticalOffsetScale));
             _objs[7].SetPos(new Vector2(173 * Resolution.HorizontalOffsetScale, Resolution.ScreenHeight - 14));
             _objs[8].SetPos(new Vector2(Resolution.ScreenWidth - 139 * Resolution.HorizontalOffsetScale, Resolution.ScreenHeight - 25));
-            foreach (var WHOOPSObject in _objs) {
-                WHOOPSObject.Update(gameTime);
+            foreach (var block in _objs) {
+                block.Update(gameTime);
             }
         }
 
         public static void Draw(SpriteBatch spriteBatch) {
-            foreach (var WHOOPSObject in _objs) {
-                WHOOPSObject.Draw(spriteBatch);
+            foreach (var block in _objs) {
+                block.Draw(spriteBatch);
             }
         }
     }
@@ -127,14 +127,14 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
         }
 
         public void Update(GameTime gameTime) {
-            foreach (var WHOOPSObject in _objs) {
-                WHOOPSObject.Update(gameTime);
+            foreach (var block in _objs) {
+                block.Update(gameTime);
             }
         }
 
         public void Draw(SpriteBatch spriteBatch) {
-            foreach (var WHOOPSObject in _objs) {
-                WHOOPSObject.Draw(spriteBatch);
+            foreach (var block in _objs) {
+                block.Draw(spriteBatch);
             }
         }
     }
