@@ -12,7 +12,7 @@ namespace DrareVik.Sudoku.Shared
 
     public class GameSaveFile
     {
-        public DrareVik.Sudoku.Shared.Generator.GlowColour GlowColour { get; set; }
+        public GlowColour GlowColour { get; set; }
 
         public bool Sound { get; set; } = true;
 
@@ -32,6 +32,6 @@ namespace DrareVik.Sudoku.Shared
 
         public int HardBestTime { get; set; }
 
-        public DrareVik.Sudoku.Shared.Generator.SudokuPuzzle SudokuPuzzle { get; set; }
+        public SudokuPuzzle SudokuPuzzle { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace DrareVik.Sudoku.Shared
 
         private void SaveGame(string json)
         {
-            string folderPath = System.IO.Path.Combine(Environment.GetFolderPath(
+            string folderPath = Path.Combine(Environment.GetFolderPath(
                   Environment.SpecialFolder.LocalApplicationData), developerName);
 
             if (!Directory.Exists(folderPath))
@@ -41,7 +41,7 @@ namespace DrareVik.Sudoku.Shared
 
         private void DeleteGame()
         {
-            string folderPath = System.IO.Path.Combine(Environment.GetFolderPath(
+            string folderPath = Path.Combine(Environment.GetFolderPath(
                   Environment.SpecialFolder.LocalApplicationData), developerName);
 
             if (!Directory.Exists(folderPath))
@@ -67,7 +67,7 @@ namespace DrareVik.Sudoku.Shared
         {
             string content = "";
 
-            string folderPath = System.IO.Path.Combine(Environment.GetFolderPath(
+            string folderPath = Path.Combine(Environment.GetFolderPath(
                   Environment.SpecialFolder.LocalApplicationData), developerName);
 
             if (!Directory.Exists(folderPath))
@@ -95,7 +95,7 @@ namespace DrareVik.Sudoku.Shared
 
         }
 
-        public void SaveGame(DrareVik.Sudoku.Shared.GameSaveFile gameSave)
+        public void SaveGame(GameSaveFile gameSave)
         {
             if (gameSave.SudokuPuzzle != null)
             {
@@ -105,7 +105,7 @@ namespace DrareVik.Sudoku.Shared
                 gameSave.SudokuPuzzle.SolutionSingleArr = MultiToSingle(gameSave.SudokuPuzzle.Solution);
             }
 
-            var json = Newtonsoft.Json.JsonConvert.SerializeObject(gameSave);
+            var json = JsonConvert.SerializeObject(gameSave);
 
             SaveGame(json);
         }
@@ -190,7 +190,7 @@ namespace DrareVik.Sudoku.Shared
 
             try
             {
-                var result = Newtonsoft.Json.JsonConvert.DeserializeObject<GameSaveFile>(rawJson);
+                var result = JsonConvert.DeserializeObject<GameSaveFile>(rawJson);
                 if (result == null)
                 {
                     return NewGameFile();

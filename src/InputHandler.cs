@@ -198,7 +198,7 @@ namespace DrareVik.Sudoku.Shared
                 Keys key = (Keys)keyObj;
                 if (key != Keys.None)
                 {
-                    if (state.IsKeyDown((Keys)keyObj))
+                    if (state.IsKeyDown(key))
                     {
                         retKey = key;
                         break;

@@ -19,7 +19,7 @@ namespace DrareVik.Sudoku.Shared
                 scale1,
                 SpriteEffects.None, 0);
 
-            // top right
+            // top
             spriteBatch.Draw(
                 backdrop,
                 new Vector2(position.X+unscaledSq*scale1, position.Y),
@@ -105,7 +105,7 @@ namespace DrareVik.Sudoku.Shared
                 1,
                 SpriteEffects.None, 0);
 
-            // top right
+            // top
             spriteBatch.Draw(
                 backdrop,
                 new Vector2(position.X + sq, position.Y),

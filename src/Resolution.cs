@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace DrareVik.Sudoku.Shared
 {
     /// <summary>
-    /// Helper for resolution, viewport and virutal resolution.
+    /// Helper for resolution, viewport and virtual resolution.
     /// </summary>
     public static class Resolution
     {
@@ -23,13 +23,13 @@ namespace DrareVik.Sudoku.Shared
         public static int ScreenWidth { get { return (int)(Width/Scale); } }
         public static int ScreenHeight {  get { return (int)(Height/ Scale); } }
 
-        public static float VerticalOffsetScale { get { return (float)ScreenHeight / (float)VirtualHeight; } }
-        public static float HorizontalOffsetScale { get { return (float)ScreenWidth / (float)VirtualWidth;} }
+        public static float VerticalOffsetScale { get { return (float)ScreenHeight / VirtualHeight; } }
+        public static float HorizontalOffsetScale { get { return (float)ScreenWidth / VirtualWidth;} }
 
         public static bool IsFullScreen { get; private set; }
         public static int Width { get; set; }
         public static int Height { get; set; }
-        static float VirtualAspectRatio { get { return (float)VirtualWidth / (float)VirtualHeight; } }
+        static float VirtualAspectRatio { get { return (float)VirtualWidth / VirtualHeight; } }
         public static Matrix TransformationMatrix
         {
             get
@@ -201,13 +201,13 @@ namespace DrareVik.Sudoku.Shared
 
             _dirtyMatrix = false;
 
-            var viewportAspectRatio = (float)_device.GraphicsDevice.Viewport.Width / (float)_device.GraphicsDevice.Viewport.Height;
-            var virtualViewRatio = (float)VirtualWidth / (float)VirtualHeight;
+            var viewportAspectRatio = (float)_device.GraphicsDevice.Viewport.Width / _device.GraphicsDevice.Viewport.Height;
+            var virtualViewRatio = (float)VirtualWidth / VirtualHeight;
 
             if (viewportAspectRatio < virtualViewRatio)
-                Scale = (float)_device.GraphicsDevice.Viewport.Width / (float)VirtualWidth;
+                Scale = (float)_device.GraphicsDevice.Viewport.Width / VirtualWidth;
             else
-                Scale = (float)_device.GraphicsDevice.Viewport.Height / (float)VirtualHeight;
+                Scale = (float)_device.GraphicsDevice.Viewport.Height / VirtualHeight;
 
             _scaleMatrix = Matrix.CreateScale(Scale, Scale, 1f);
         }

@@ -12,8 +12,8 @@ namespace DrareVik.Sudoku.Shared
 
         public void LoadContent(Microsoft.Xna.Framework.Content.ContentManager content)
         {
-            ContentManager3 content2 = new ContentManager3(content);
-            _spriteFont = content2.Load<SpriteFont2>(_fontFamily + _fontSize.ToString());
+            ContentManager3 fontContent = new ContentManager3(content);
+            _spriteFont = fontContent.Load<SpriteFont2>(_fontFamily + _fontSize.ToString());
         }
         public SpriteFontWithLetterSpacing(string fontFamily, int fontSize, int fontWeight =400, float letterSpacing=1)
         {

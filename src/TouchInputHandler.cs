@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 
 namespace DrareVik.Sudoku.Shared {
@@ -6,10 +7,10 @@ namespace DrareVik.Sudoku.Shared {
         public delegate void InputEvent();
 
         private readonly int _tolerance;
-        private bool _isLeftMouseButtonDownPrev;
-        private bool _isLeftMouseButtonDown;
-        private Microsoft.Xna.Framework.Vector2 _mouseDownPos;
-        private Microsoft.Xna.Framework.Vector2 _mouseUpPos;
+        private bool _isTouchDownPrev;
+        private bool _isTouchDown;
+        private Vector2 _touchDownPos;
+        private Vector2 _touchUpPos;
 
         public event InputEvent MoveLeftTrigger = delegate {};
         public event InputEvent MoveRightTrigger = delegate {};
@@ -27,17 +28,17 @@ namespace DrareVik.Sudoku.Shared {
             TouchLocation firstTouch = state[0];
             if (firstTouch.State == TouchLocationState.Moved) return;
 
-            _isLeftMouseButtonDownPrev = _isLeftMouseButtonDown;
+            _isTouchDownPrev = _isTouchDown;
 
-            Microsoft.Xna.Framework.Vector2 pos = new Microsoft.Xna.Framework.Vector2(firstTouch.Position.X, firstTouch.Position.Y) / Resolution.Scale;
+            Vector2 pos = new Vector2(firstTouch.Position.X, firstTouch.Position.Y) / Resolution.Scale;
 
-            _isLeftMouseButtonDown = firstTouch.State == TouchLocationState.Pressed;
+            _isTouchDown = firstTouch.State == TouchLocationState.Pressed;
 
-            if (_isLeftMouseButtonDownPrev && !_isLeftMouseButtonDown) {
-                // Catch mouseUpPos
-                _mouseUpPos = pos;
-                float diffx = _mouseUpPos.X - _mouseDownPos.X;
-                float diffy = _mouseUpPos.Y - _mouseDownPos.Y;
+            if (_isTouchDownPrev && !_isTouchDown) {
+                // Catch touchUpPos
+                _touchUpPos = pos;
+                float diffx = _touchUpPos.X - _touchDownPos.X;
+                float diffy = _touchUpPos.Y - _touchDownPos.Y;
                 if (Math.Abs(diffx) > Math.Abs(diffy)) {
                     if (Math.Abs(diffx) > _tolerance) {
                         if (diffx > 0) MoveRightTrigger();
@@ -52,8 +53,8 @@ namespace DrareVik.Sudoku.Shared {
                 }
             }
 
-            if (!_isLeftMouseButtonDownPrev && _isLeftMouseButtonDown) // Mouse 'down'.
-                _mouseDownPos = pos;
+            if (!_isTouchDownPrev && _isTouchDown) // Touch 'down'.
+                _touchDownPos = pos;
 
         }
     }

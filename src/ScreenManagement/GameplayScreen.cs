@@ -22,7 +22,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 		Texture2D2 texture2;
 		Texture2D2 texture1;
 		Texture2D2 texture0;
-		List<Texture2D2> textures = new List<Texture2D2>();
+		List<Texture2D2> hintTextures = new List<Texture2D2>();
 		private readonly MenuIconButton _buttonBack;
 		private readonly MenuIconButton _buttonInfo;
 		private readonly MenuIconButton _buttonHint;
@@ -98,15 +98,11 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 		{
 			{
 				ContentManager2 contentman = new ContentManager2(content);
-				Texture2D2 tempTexture = contentman.Load<Texture2D2>("Assets/icons/hint3");
-				Texture2D2 tempTexture2 = contentman.Load<Texture2D2>("Assets/icons/hint2");
-				Texture2D2 tempTexture3 = contentman.Load<Texture2D2>("Assets/icons/hint1");
-				Texture2D2 tempTexture4 = contentman.Load<Texture2D2>("Assets/icons/hint0");
 
-				textures.Add(tempTexture4);
-				textures.Add(tempTexture3);
-				textures.Add(tempTexture2);
-				textures.Add(tempTexture);
+				hintTextures.Add(contentman.Load<Texture2D2>("Assets/icons/hint0"));
+				hintTextures.Add(contentman.Load<Texture2D2>("Assets/icons/hint1"));
+				hintTextures.Add(contentman.Load<Texture2D2>("Assets/icons/hint2"));
+				hintTextures.Add(contentman.Load<Texture2D2>("Assets/icons/hint3"));
 			}
 
 			_buttonBack.LoadContent(content);
@@ -156,7 +152,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement
 			// DRAW TOP BUTTONS
 			_buttonBack.Draw(spriteBatch, Color.White, null);
 			_buttonInfo.Draw(spriteBatch, Color.White, null);
-			_buttonHint.Draw(spriteBatch, Color.White, textures[_board.Hints]);
+			_buttonHint.Draw(spriteBatch, Color.White, hintTextures[_board.Hints]);
 
 			_board.Draw(spriteBatch);
 
