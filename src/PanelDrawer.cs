@@ -5,10 +5,10 @@ namespace DrareVik.Sudoku.Shared
 {
     public static class PanelDrawer
     {
-        public static void DrawPanel(SpriteBatch spriteBatch, int sq, Texture2D backdrop, Vector2 position, float width, float height, Color color, decimal tScale1=1m)
+        public static void DrawPanel(SpriteBatch spriteBatch, int sq, Texture2D backdrop, Vector2 position, float width, float height, Color color, decimal textureScale=1m)
         {
-            int unscaledSq = (int)((decimal)sq/tScale1);
-            float scale1 = (float)tScale1;
+            int unscaledSq = (int)((decimal)sq/textureScale);
+            float scale = (float)textureScale;
 
             // top left
             spriteBatch.Draw(
@@ -16,79 +16,79 @@ namespace DrareVik.Sudoku.Shared
                 new Vector2(position.X, position.Y),
                 new Rectangle(0,0,unscaledSq,unscaledSq),
                 color, 0, new Vector2(0, 0),
-                scale1,
+                scale,
                 SpriteEffects.None, 0);
 
             // top
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X+unscaledSq*scale1, position.Y),
+                new Vector2(position.X+unscaledSq*scale, position.Y),
                 new Rectangle(unscaledSq, 0, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                new Vector2((width-sq*2)/sq, 1)*scale1,
+                new Vector2((width-sq*2)/sq, 1)*scale,
                 SpriteEffects.None, 0);
 
             // top right
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X + unscaledSq * scale1 + unscaledSq* (width - sq * 2) / sq * scale1, position.Y),
+                new Vector2(position.X + unscaledSq * scale + unscaledSq* (width - sq * 2) / sq * scale, position.Y),
                 new Rectangle(backdrop.Width-unscaledSq, 0, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                scale1,
+                scale,
                 SpriteEffects.None, 0);
 
             // left
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X, position.Y+unscaledSq*scale1),
+                new Vector2(position.X, position.Y+unscaledSq*scale),
                 new Rectangle(0, unscaledSq, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                new Vector2(1, (height-sq*2)/sq)*scale1,
+                new Vector2(1, (height-sq*2)/sq)*scale,
                 SpriteEffects.None, 0);
 
             // middle
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X + unscaledSq * scale1, position.Y + unscaledSq * scale1),
+                new Vector2(position.X + unscaledSq * scale, position.Y + unscaledSq * scale),
                 new Rectangle(unscaledSq, unscaledSq, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                new Vector2((width - sq * 2) / sq, (height - sq * 2) / sq)*scale1,
+                new Vector2((width - sq * 2) / sq, (height - sq * 2) / sq)*scale,
                 SpriteEffects.None, 0);
 
             // middle right
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X + unscaledSq * scale1 + unscaledSq * (width - sq * 2) / sq * scale1, position.Y + unscaledSq * scale1),
+                new Vector2(position.X + unscaledSq * scale + unscaledSq * (width - sq * 2) / sq * scale, position.Y + unscaledSq * scale),
                 new Rectangle(backdrop.Width - unscaledSq, unscaledSq, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                new Vector2(1, (height - sq * 2) / sq)*scale1,
+                new Vector2(1, (height - sq * 2) / sq)*scale,
                 SpriteEffects.None, 0);
 
             // bottom left
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X, position.Y+unscaledSq*scale1 + unscaledSq*(height-sq*2)/sq*scale1),
+                new Vector2(position.X, position.Y+unscaledSq*scale + unscaledSq*(height-sq*2)/sq*scale),
                 new Rectangle(0, backdrop.Height-unscaledSq, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                scale1,
+                scale,
                 SpriteEffects.None, 0);
 
             // bottom
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X + unscaledSq*scale1, position.Y+unscaledSq*scale1 + unscaledSq*(height-sq*2)/sq*scale1),
+                new Vector2(position.X + unscaledSq*scale, position.Y+unscaledSq*scale + unscaledSq*(height-sq*2)/sq*scale),
                 new Rectangle(unscaledSq, backdrop.Height-unscaledSq, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                new Vector2((width-sq*2)/sq, 1)*scale1,
+                new Vector2((width-sq*2)/sq, 1)*scale,
                 SpriteEffects.None, 0);
 
             // bottom right
             spriteBatch.Draw(
                 backdrop,
-                new Vector2(position.X + unscaledSq * scale1 + unscaledSq * (width - sq * 2) / sq * scale1, position.Y + unscaledSq * scale1 + unscaledSq * (height - sq * 2) / sq * scale1),
+                new Vector2(position.X + unscaledSq * scale + unscaledSq * (width - sq * 2) / sq * scale, position.Y + unscaledSq * scale + unscaledSq * (height - sq * 2) / sq * scale),
                 new Rectangle(backdrop.Width - unscaledSq, backdrop.Height - unscaledSq, unscaledSq, unscaledSq),
                 color, 0, new Vector2(0, 0),
-                scale1,
+                scale,
                 SpriteEffects.None, 0);
         }
 

@@ -95,7 +95,7 @@ namespace DrareVik.Sudoku.Shared.Level
         public bool GameEnded { get; set; } = false;
 
         private float TTLForSparkleEnd = 0, maxTTLForSparkleEnd = 330;
-        private float TTLForSparkle2 = 0, maxTTLForSparkle2 = 15;
+        private float TTLForNextSparkle = 0, maxTTLForNextSparkle = 15;
         private float TTLForSparkleStart = 0, maxTTLForSparkleStart = 10;
 
         private ContentManager _content;
@@ -1228,13 +1228,13 @@ namespace DrareVik.Sudoku.Shared.Level
             TTLForSparkleStart -= (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
             TTLForSparkleStart = Math.Max(0, TTLForSparkleStart);
 
-            TTLForSparkle2 -= (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
-            TTLForSparkle2 = Math.Max(0, TTLForSparkle2);
+            TTLForNextSparkle -= (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
+            TTLForNextSparkle = Math.Max(0, TTLForNextSparkle);
 
             TTLForSparkleEnd -= (float)gameTime.ElapsedGameTime.TotalSeconds * 60;
             TTLForSparkleEnd = Math.Max(0, TTLForSparkleEnd);
 
-            if (TTLForSparkle2 == 0 && GameEnded && TTLForSparkleStart <= 0 && TTLForSparkleEnd > 0 && !Options.Rainbow)
+            if (TTLForNextSparkle == 0 && GameEnded && TTLForSparkleStart <= 0 && TTLForSparkleEnd > 0 && !Options.Rainbow)
             {
                 Random r = new Random();
                 int k = highlightedNumber;
@@ -1246,7 +1246,7 @@ namespace DrareVik.Sudoku.Shared.Level
 
                 SelectDrawTile(k);
 
-                TTLForSparkle2 = maxTTLForSparkle2;
+                TTLForNextSparkle = maxTTLForNextSparkle;
             }
 
             if (TTL == 0 && !placeAnimationActive && historyToReplay.Count > historyIndex && SolvingMode)

@@ -71,62 +71,62 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
 
             int titleShadowOffsetx = 10;
             Color titleShadowColor = new Color(109, 84, 58);
-            string demoString = "sudoku";
-            Vector2 titlePos = new Vector2(Resolution.ScreenWidth / 2f - font.MeasureString(demoString).X * .5f + titleShadowOffsetx, -(font.MeasureString(demoString).Y) + titleOffset);
+            string text = "sudoku";
+            Vector2 titlePos = new Vector2(Resolution.ScreenWidth / 2f - font.MeasureString(text).X * .5f + titleShadowOffsetx, -(font.MeasureString(text).Y) + titleOffset);
 
             Color titleColor = new Color(255, 255, 255);
             float titleShadowShift = 2f;
-            font.DrawString(spriteBatch, demoString, titlePos + new Vector2(-titleShadowShift, titleShadowShift), titleColor, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
-            font.DrawString(spriteBatch, demoString, titlePos, titleShadowColor, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
+            font.DrawString(spriteBatch, text, titlePos + new Vector2(-titleShadowShift, titleShadowShift), titleColor, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
+            font.DrawString(spriteBatch, text, titlePos, titleShadowColor, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
         }
 
         private void DrawCredits() {
             float currentValue = (Resolution.ScreenHeight / 2f) - 134 - 10;
             Color color1 = new Color(109, 84, 58);
             float fontScale = .9f;
-            string demoString = "Developer";
+            string text = "Developer";
 
-            Vector2 creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont32.MeasureString(demoString).X * .5f, currentValue);
-            DrawShadowedString(spriteFont32, demoString, creditPos, color1);
+            Vector2 creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont32.MeasureString(text).X * .5f, currentValue);
+            DrawShadowedString(spriteFont32, text, creditPos, color1);
 
             currentValue += 36;
-            demoString = "www.drarevik.com";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(demoString).X / 2, currentValue);
-            DrawShadowedString(spriteFont20, demoString, creditPos, color1, fontScale);
+            text = "www.drarevik.com";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue = (Resolution.ScreenHeight / 2f) - 51 - 10;
-            demoString = "Graphics & Sound";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont32.MeasureString(demoString).X * .5f, currentValue);
-            DrawShadowedString(spriteFont32, demoString, creditPos, color1);
+            text = "Graphics & Sound";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont32.MeasureString(text).X * .5f, currentValue);
+            DrawShadowedString(spriteFont32, text, creditPos, color1);
 
             currentValue += 36;
-            demoString = "www.kenney.nl";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(demoString).X / 2, currentValue);
-            DrawShadowedString(spriteFont20, demoString, creditPos, color1, fontScale);
+            text = "www.kenney.nl";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue = (Resolution.ScreenHeight / 2f) + 35 - 10;
-            demoString = "Other Sound";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont32.MeasureString(demoString).X * .5f, currentValue);
-            DrawShadowedString(spriteFont32, demoString, creditPos, color1);
+            text = "Other Sound";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont32.MeasureString(text).X * .5f, currentValue);
+            DrawShadowedString(spriteFont32, text, creditPos, color1);
 
             currentValue += 36;
-            demoString = "www.gamemasteraudio.com";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(demoString).X / 2, currentValue);
-            DrawShadowedString(spriteFont20, demoString, creditPos, color1, fontScale);
+            text = "www.gamemasteraudio.com";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue += 23;
-            demoString = "www.sound-artist-one.example";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(demoString).X / 2, currentValue);
-            DrawShadowedString(spriteFont20, demoString, creditPos, color1, fontScale);
+            text = "www.sound-artist-one.example";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue += 23;
-            demoString = "www.sound-artist-two.example";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(demoString).X / 2, currentValue);
-            DrawShadowedString(spriteFont20, demoString, creditPos, color1, fontScale);
+            text = "www.sound-artist-two.example";
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
-            demoString = Options.Version;
-            creditPos = new Vector2(Resolution.ScreenWidth - versionFont.MeasureString(demoString).X - 10, Resolution.ScreenHeight - versionFont.MeasureString(demoString).Y * 1.5f - 5);
-            versionFont.DrawString(spriteBatch, demoString, creditPos, color1, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
+            text = Options.Version;
+            creditPos = new Vector2(Resolution.ScreenWidth - versionFont.MeasureString(text).X - 10, Resolution.ScreenHeight - versionFont.MeasureString(text).Y * 1.5f - 5);
+            versionFont.DrawString(spriteBatch, text, creditPos, color1, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 0);
         }
 
         private void DrawShadowedString(SpriteFont2 font, string value, Vector2 position, Color color, float scale = 1) {
