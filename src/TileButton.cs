@@ -356,7 +356,7 @@ namespace DrareVik.Sudoku.Shared
 
             spriteBatch.Draw(backdrop, pos, null, color, _rotation, new Vector2(_backdrop.Texture.Width / 2f, _backdrop.Texture.Height / 2f), _scale, SpriteEffects.None, 0f);
 
-            if (TileValue != 0 || _colorTTL > 0)
+            if (TileValue != 0)
             {
                 int colorIndex = _colorIndexOrig;
                 if (_colorTTL > 0 || _colorTTL2 > 0)

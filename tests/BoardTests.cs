@@ -172,6 +172,21 @@ namespace DrareVik.Sudoku.Tests
             });
         }
 
+        [Fact]
+        public void AnEmptyTileInTheRainbowWaveShowsNoNumber()
+        {
+            _fixture.Run(() =>
+            {
+                StartGame(GameDifficulty.Easy, 0, (0, 0));
+                _board.RainbowAnimate();
+                Step(50);
+
+                var tile = GameFixture.Field<TileButton[,]>(_board, "_board")[0, 0];
+                Assert.True(tile.IsAnimating);
+                Assert.DoesNotContain(Color.White, _fixture.Render(800, 1000, spriteBatch => tile.Draw(spriteBatch, Color.White)));
+            });
+        }
+
         [Theory]
         [InlineData(0, 0, true)]
         [InlineData(1, 200, true)]

@@ -7,6 +7,8 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using DrareVik.Sudoku.Shared;
 using DrareVik.Sudoku.Shared.ScreenManagement;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace DrareVik.Sudoku.Tests
@@ -77,6 +79,25 @@ namespace DrareVik.Sudoku.Tests
             if (error != null)
             {
                 throw new Exception("on the game thread", error);
+            }
+        }
+
+        // what the draw leaves on a cleared target of the given size, row by row
+        public Color[] Render(int width, int height, Action<SpriteBatch> draw)
+        {
+            var device = Game.GraphicsDevice;
+            using (var target = new RenderTarget2D(device, width, height))
+            using (var spriteBatch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                spriteBatch.Begin();
+                draw(spriteBatch);
+                spriteBatch.End();
+                device.SetRenderTarget(null);
+                var pixels = new Color[width * height];
+                target.GetData(pixels);
+                return pixels;
             }
         }
 
