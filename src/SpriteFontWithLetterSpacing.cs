@@ -1,3 +1,4 @@
+using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -42,7 +43,7 @@ namespace DrareVik.Sudoku.Shared
                     xOffset += MeasureString(string.Format("{0}",previousChar)).X * _letterSpacing;
                 }
 
-                spriteBatch.DrawString(_spriteFont, string.Format("{0}", currentChar), position + new Vector2(xOffset, 0), color, rotation, origin, scale, effects, depth);
+                spriteBatch.DrawString(_spriteFont, string.Format("{0}", currentChar), position + new Vector2((float)Math.Cos(rotation), (float)Math.Sin(rotation)) * xOffset * scale, color, rotation, origin, scale, effects, depth);
             }
         }
     }

@@ -88,7 +88,6 @@ namespace DrareVik.Sudoku.Shared
         }
         public override void Draw(SpriteBatch spriteBatch)
         {
-            _scale = 1;
             Vector2 messageDimensions = new Vector2(-_font.MeasureString(_message).X, -_font.MeasureString(_message).Y / 2);
             if (_centered)
             {

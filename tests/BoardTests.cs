@@ -187,6 +187,24 @@ namespace DrareVik.Sudoku.Tests
             });
         }
 
+        [Fact]
+        public void AScorePromptDrawsItsWholeTextAtItsScale()
+        {
+            _fixture.Run(() =>
+            {
+                int[] widths = new[] { 1f, 2f }.Select(scale =>
+                {
+                    var prompt = new TextPrompt("+450", new Vector2(400, 100), Color.Black, scale: scale);
+                    prompt.LoadContent(_fixture.Game.Content);
+                    Color[] pixels = _fixture.Render(800, 200, prompt.Draw);
+                    var inked = Enumerable.Range(0, 800).Where(x => Enumerable.Range(0, 200).Any(y => pixels[y * 800 + x].A > 0)).ToList();
+                    return inked.Last() - inked.First();
+                }).ToArray();
+
+                Assert.InRange(widths[1], widths[0] * 1.9, widths[0] * 2.1);
+            });
+        }
+
         [Theory]
         [InlineData(0, 0, true)]
         [InlineData(1, 200, true)]

@@ -91,7 +91,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
 
             currentValue += 36;
             text = "www.drarevik.com";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X * fontScale / 2, currentValue);
             DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue = (Resolution.ScreenHeight / 2f) - 51 - 10;
@@ -101,7 +101,7 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
 
             currentValue += 36;
             text = "www.kenney.nl";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X * fontScale / 2, currentValue);
             DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue = (Resolution.ScreenHeight / 2f) + 35 - 10;
@@ -111,17 +111,17 @@ namespace DrareVik.Sudoku.Shared.ScreenManagement {
 
             currentValue += 36;
             text = "www.gamemasteraudio.com";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X * fontScale / 2, currentValue);
             DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue += 23;
             text = "www.sound-artist-one.example";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X * fontScale / 2, currentValue);
             DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             currentValue += 23;
             text = "www.sound-artist-two.example";
-            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X / 2, currentValue);
+            creditPos = new Vector2(Resolution.ScreenWidth / 2f - spriteFont20.MeasureString(text).X * fontScale / 2, currentValue);
             DrawShadowedString(spriteFont20, text, creditPos, color1, fontScale);
 
             text = Options.Version;
