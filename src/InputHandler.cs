@@ -128,7 +128,6 @@ namespace DrareVik.Sudoku.Shared
             }
             if (_keyboardStateCurrent.IsKeyDown(_keyboardBindings[action]) && _keyboardStatePrevious.IsKeyUp(_keyboardBindings[action]))
             {
-                _keyboardStatePrevious = _keyboardStateCurrent;
                 return true;
             }
 
